@@ -47,9 +47,8 @@ namespace Tests
                 Environment.SetEnvironmentVariable("STUDIO_HOST_MAP", null);
                 GameManager.Instance.NetworkConnectionIsAvailable = false;
             }
-            var erp = ExternalResourceProvider.Instance;
-            Until(() => erp.IsReadyToLoad3dObects);
-            return erp;
+            WaitForCatalogue();
+            return ExternalResourceProvider.Instance;
         }
 
         static T Run<T>(Task<T> task)
@@ -99,6 +98,9 @@ namespace Tests
                 Assert.Equal(24, part.GetComponent<MeshFilter>().sharedMesh.vertexCount);
                 var albedo = (Texture2D)part.sharedMaterial.GetTexture(Shader.PropertyToID("_AlbedoMap"));
                 Assert.Equal((8, 8, "Red checker"), (albedo.width, albedo.height, albedo.name));
+                ConsoleInput.Handle("D");
+                Frames(8, 0.1f);
+                Assert.Equal(1f, part.material.GetFloat("_Dissolve"));
                 Host.Reset();
             }
         }

@@ -15,8 +15,7 @@ namespace Tests
             var object3d = new GameObject("object", typeof(FlipX3D)).transform;
             var image = new GameObject("image", typeof(RawImage), typeof(FlipXUI)).GetComponent<RawImage>();
             var g = GameManager.Instance;
-            g.colorSettings = new[] { ScriptableObject.CreateInstance<AppColorsSettings>(), ScriptableObject.CreateInstance<AppColorsSettings>() };
-            Frames(1);
+            WaitForCatalogue();
             var p = PresetManager.Instance.SelectedPreset;
             p.CustomPositionAbsolute = Vector3.one;
             p.ContinuousRotation = Vector2.one;

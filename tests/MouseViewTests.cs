@@ -21,9 +21,8 @@ namespace Tests
         {
             Startup.CreateRootObjects();
             WaitForCatalogue();
-            // As the scene holds them: the camera in front of the model, the model's transform chain, the hints, a gizmo.
+            // As the scene holds them: the model's transform chain, the hints, a gizmo.
             var camera = GameObject.Find("3D Camera").transform;
-            camera.localPosition = new Vector3(0, 0, -0.5f);
             var threeD = GameObject.Find("3D").transform;
             var apply = threeD.gameObject.AddComponent<ApplyHierarchyTransform>();
             apply.ApplyCustomPosition = child("Position", threeD).transform;

@@ -24,7 +24,8 @@ namespace Tests
         static void Start()
         {
             Startup.CreateRootObjects();
-            Frames(1);
+            WaitForCatalogue();
+            ConsoleInput.Handle("ResetPresets"); // one preset rather than the start-up list
         }
 
         static T Add<T>(Transform parent, params Type[] more) where T : Component

@@ -17,7 +17,9 @@ namespace Tests
         protected Scene()
         {
             Environment.SetEnvironmentVariable("STUDIO_DATA_PATH", DataPath);
+            Environment.SetEnvironmentVariable("HOME", DataPath); // the user's PlayerPrefs
             Host.Reset();
+            PresetManager.LockPresets = false; // a static of the app: unlocked at each start, as in a new process
         }
 
         protected static void Frames(int count, float advanceSeconds = 0f)
@@ -45,8 +47,9 @@ namespace Tests
             Assert.True(done());
         }
 
-        /// <summary>Frames until the catalogue is collected (offline unless a test starts the server), so that its late answers don't fall into what a test measures.</summary>
-        protected static void WaitForCatalogue() => Until(() => ExternalResourceProvider.Instance.IsReadyToLoad3dObects);
+        /// <summary>Frames until the catalogue is collected (offline unless a test starts the server) and the start-up preset list is loaded, so that
+        /// their late answers don't fall into what a test measures.</summary>
+        protected static void WaitForCatalogue() => Until(() => ExternalResourceProvider.Instance.IsReadyToLoad3dObects && !PresetManager.LockPresets);
 
         public void Dispose() => Host.Reset();
     }

@@ -10,7 +10,7 @@ namespace Tests
         public void DKeyAndFxButtonRunTimedTransitionsThatTheSelectedPresetRecordsAndTheModelTakes()
         {
             Startup.CreateRootObjects();
-            GameManager.Instance.ColorSettings = ScriptableObject.CreateInstance<AppColorsSettings>();
+            WaitForCatalogue();
             // As the scene holds them: the skin, the model root that applies the levels to its renderers, a morph button.
             var model = new GameObject("Model");
             var part = new GameObject("Part").AddComponent<MeshRenderer>();
@@ -41,7 +41,7 @@ namespace Tests
         public void SettingTheLevelAnEffectAlreadyHasLeavesItFreeToToggle(string fx, string key)
         {
             Startup.CreateRootObjects();
-            Frames(1);
+            WaitForCatalogue();
             ConsoleInput.Handle($"SetFx {fx} 1");
             Frames(8, 0.1f);
             ConsoleInput.Handle($"SetFx {fx} 1");

@@ -76,7 +76,7 @@ namespace Tests
         public void ThreeHeldPosesCalibrateTheCamera()
         {
             StartConnected();
-            var camera = RenderingOutParams.Instance.Camera3D; // as the scene's lighting does at start
+            var camera = GameObject.Find("3D Camera").GetComponent<Camera>();
             var green = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             GameObject.Find("Canvas/SlamCalibration").GetComponent<SlamOverBluetoothCalibration>().GreenRectangle = green;
 
@@ -115,6 +115,7 @@ namespace Tests
         public void StatusFollowsConnectedCalibratingOnAndOff()
         {
             StartConnected();
+            WaitForCatalogue();
             var hints = new GameObject("Hints").AddComponent<ShowInstructions>();
             hints.LeftInstructions = new GameObject("Left");
             hints.RightInstructions = new GameObject("Right");

@@ -70,15 +70,11 @@ namespace Tests
         [Fact]
         public void ANamedPresetListLoadsFromResourcesOnceObjectsCanLoad()
         {
+            // The Player's scene names "Default"; presets stay locked until the catalogue is collected.
             Startup.CreateRootObjects();
-            // The catalogue finishes first; the list waits for the next time objects can load.
-            WaitForCatalogue();
-            ExternalResourceProvider.Instance.IsReadyToLoad3dObects = false;
-            Config(c => Set(c, "_loadPresetList", "Default"));
             ConsoleInput.Handle("InsertPreset -1");
             Assert.Equal(1, PresetManager.Instance.NumPresets);
-            // Set once the catalogue is collected.
-            ExternalResourceProvider.Instance.IsReadyToLoad3dObects = true;
+            WaitForCatalogue();
             Frames(1);
             Assert.False(PresetManager.LockPresets);
             Assert.Equal(2, PresetManager.Instance.NumPresets);

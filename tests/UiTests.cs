@@ -15,26 +15,12 @@ namespace Tests
 {
     public class UiTests : Scene
     {
-        static AppColorsSettings Theme(string name, Color c)
-        {
-            var t = ScriptableObject.CreateInstance<AppColorsSettings>();
-            t.SettingsName = name;
-            t.TextNormal = c;
-            var b = ColorBlock.defaultColorBlock;
-            (b.normalColor, b.highlightedColor) = (c, c * 0.5f);
-            t.button = t.toggle = t.presetbutton = t.menubuttonBg = t.menubuttonFg = b;
-            return t;
-        }
-
-        // The app's start, with the two themes that the scene assigns to GameManager.
+        // The app's start.
         static GameManager Start()
         {
             Startup.CreateRootObjects();
-            var g = GameManager.Instance;
-            g.colorSettings = new[] { Theme("Dark", Color.red), Theme("Light", Color.green) };
-            g.ColorSettings = g.colorSettings[0];
-            Frames(1);
-            return g;
+            WaitForCatalogue();
+            return GameManager.Instance;
         }
 
         // A scene object, built inactive so that its scene values are in place before its Awake.
@@ -65,7 +51,7 @@ namespace Tests
         [Fact]
         public void ChangeColorThemeRecoloursEverySkinnedElement()
         {
-            Start();
+            var g = Start();
             var bar = GameObject.Find("TitleBar").transform;
             var text = On(Obj(bar, "label", typeof(TextMeshProUGUI), typeof(SkinText))).GetComponent<TMP_Text>();
             var theme = On(Obj(bar, "theme", typeof(beldevikMenuButtonColorTheme)));
@@ -75,14 +61,16 @@ namespace Tests
             var item = On(Obj(bar, "item", typeof(ContextMenuItem))).GetComponent<ContextMenuItem>();
             On(button);
             Frames(1);
-            Assert.Equal(Color.red, button.GetComponent<Button>().colors.normalColor);
+            Assert.Equal(g.colorSettings[0].button.normalColor, button.GetComponent<Button>().colors.normalColor);
 
             ConsoleInput.Handle("ChangeColorTheme");
             Frames(1);
             var decor = theme.GetComponentInChildren<SkinButtonWithDecor>();
-            Assert.Equal("Light", decor.transform.Find("txt").GetComponent<TMP_Text>().text);
-            Assert.All(new[] { decor.colors.normalColor, decor.transform.Find("icon").GetComponent<Image>().color, button.GetComponent<Button>().colors.normalColor,
-                button.GetComponentInChildren<TMP_Text>().color, text.color, toggle.colors.normalColor, item.colors.normalColor }, c => Assert.Equal(Color.green, c));
+            var light = g.colorSettings[1];
+            Assert.Equal(light.SettingsName, decor.transform.Find("txt").GetComponent<TMP_Text>().text);
+            Assert.Equal(new[] { light.menubuttonBg.normalColor, light.menubuttonFg.normalColor, light.button.normalColor, light.TextNormal, light.TextNormal, light.toggle.normalColor, light.presetbutton.normalColor },
+                new[] { decor.colors.normalColor, decor.transform.Find("icon").GetComponent<Image>().color, button.GetComponent<Button>().colors.normalColor,
+                button.GetComponentInChildren<TMP_Text>().color, text.color, toggle.colors.normalColor, item.colors.normalColor });
         }
 
         [Fact]
@@ -114,7 +102,7 @@ namespace Tests
             Frames(1);
             Assert.Equal(2, g.PropertyPanel);
             Assert.Equal(new[] { false, false, true, false, false }, p.Select(x => x.activeSelf));
-            Assert.Equal(Color.red * 0.5f, icon.color);
+            Assert.Equal(g.ColorSettings.menubuttonFg.highlightedColor, icon.color);
 
             ConsoleInput.Handle("click TitleBar/bgsrc/btn shift");
             Assert.True(RenderingOutParams.Instance.FlipXUI);
@@ -163,7 +151,7 @@ namespace Tests
             var panel = canvas.GetComponentInChildren<SaveMenuPanel>();
             Assert.Equal("menu", panel.GetComponentInChildren<TMP_InputField>().text);
             ConsoleInput.Handle("type Canvas/SaveMenu(Clone)/fileName studio");
-            panel.SaveMenuSnapshot_UI();
+            ConsoleInput.Handle("click Canvas/SaveMenu(Clone)/Save");
             Assert.Contains("\"fileName\": \"studio\"", File.ReadAllText(Path.Combine(DataPath, "Snapshot_studio.json")));
             Assert.Contains("Beldevik :)", logs);
             Assert.Contains("Do anything...", logs);
@@ -229,8 +217,7 @@ namespace Tests
             Frames(1);
             Assert.False(count.activeSelf);
 
-            // The scene's subscription allows two presets: a third shows the toast for 8 seconds.
-            PresetManager.Instance.MaximumPresetLimit = 2;
+            // The subscription allows three presets, the start-up list holds two: a fourth shows the toast for 8 seconds.
             ConsoleInput.Handle("InsertPreset 1");
             ConsoleInput.Handle("InsertPreset 2");
             NotificationCenter.Instance.AddNewNotification("Sample notification");

@@ -26,11 +26,11 @@ namespace Tests
             return go.AddComponent<T>();
         }
 
-        /// <summary>Starts the program and lets the start fades end; the colour theme is a scene asset.</summary>
+        /// <summary>Starts the program and lets the start-up list load and the start fades end.</summary>
         static void start()
         {
             Startup.CreateRootObjects();
-            GameManager.Instance.ColorSettings = ScriptableObject.CreateInstance<AppColorsSettings>();
+            WaitForCatalogue();
             Frames(3, 1f);
         }
 
@@ -170,32 +170,23 @@ namespace Tests
         [Fact]
         public void ScreenshotAndRecordingWriteJpgsOfThe3DCamera()
         {
-            var home = Environment.GetEnvironmentVariable("HOME");
-            Environment.SetEnvironmentVariable("HOME", DataPath);
-            try
-            {
-                start();
-                ConsoleInput.Handle("S");
-                Frames(1);
-                var shot = Assert.Single(Directory.GetFiles(Path.Combine(DataPath, "beldevik-screenshots"), "screenshot_*.jpg"));
-                var image = new Texture2D(2, 2);
-                Assert.True(image.LoadImage(File.ReadAllBytes(shot)));
-                Assert.Equal(1280, image.width);
+            start();
+            ConsoleInput.Handle("S");
+            Frames(1);
+            var shot = Assert.Single(Directory.GetFiles(Path.Combine(DataPath, "beldevik-screenshots"), "screenshot_*.jpg"));
+            var image = new Texture2D(2, 2);
+            Assert.True(image.LoadImage(File.ReadAllBytes(shot)));
+            Assert.Equal(1280, image.width);
 
-                ConsoleInput.Handle("R");
-                Frames(4);
-                var frames = Directory.GetFiles(Directory.GetDirectories(Path.Combine(DataPath, "beldevik-videos")).Single())
-                    .Select(Path.GetFileName).OrderBy(f => f.Length).ThenBy(f => f).ToArray();
-                Assert.InRange(frames.Length, 3, 4);
-                Assert.Equal(Enumerable.Range(0, frames.Length).Select(i => $"frame_{i}.jpg"), frames);
-                ConsoleInput.Handle("R");
-                Frames(1);
-                Assert.False(VJOEngine.Instance.RecordingVideo);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HOME", home);
-            }
+            ConsoleInput.Handle("R");
+            Frames(4);
+            var frames = Directory.GetFiles(Directory.GetDirectories(Path.Combine(DataPath, "beldevik-videos")).Single())
+                .Select(Path.GetFileName).OrderBy(f => f.Length).ThenBy(f => f).ToArray();
+            Assert.InRange(frames.Length, 3, 4);
+            Assert.Equal(Enumerable.Range(0, frames.Length).Select(i => $"frame_{i}.jpg"), frames);
+            ConsoleInput.Handle("R");
+            Frames(1);
+            Assert.False(VJOEngine.Instance.RecordingVideo);
         }
 
         [Fact]

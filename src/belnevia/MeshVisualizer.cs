@@ -61,6 +61,8 @@ namespace belnevia
                 return;
             }
             gameObject.SetActive(true);
+            // The holder's shader-graph fx now reach the shown parts.
+            GetComponentInParent<ApplyShaderGraphParams>()?.UpdateRenderers();
             StopAllCoroutines();
             if (isActiveAndEnabled)
             {

@@ -25,6 +25,7 @@ namespace Player
                 add(scene, name, typeof(RectTransform));
             }
             var camera = add(scene, "3D Camera", typeof(Camera), typeof(BeldevikCamera));
+            camera.transform.localPosition = new Vector3(0, 0, -0.5f); // the project's default distance (RenderingOutParams)
             // The VJO layers are drawn by the background canvas (under the 3D camera) and the 3D object's holder.
             add(scene, "BackgroundCanvas", typeof(MeshRenderer), typeof(BackgroundCanvasManager)).transform.SetParent(camera.transform);
             add(scene, "ObjectReflectionProbe", typeof(ReflectionProbe));
@@ -46,6 +47,8 @@ namespace Player
                 JsonUtility.FromJsonOverwrite("{\"_enableBluetooth\":true}", app.GetComponent<ReleaseConfig>());
             // SubscriptionsConfig's limits are scene values too: the Player runs the limited build (daily minutes, presets).
             JsonUtility.FromJsonOverwrite("{\"_activeTimeLimit\":true,\"_activePresetLimit\":true}", app.GetComponent<SubscriptionsConfig>());
+            // ReleaseConfig's start-up preset list, read from Resources/Presets.
+            JsonUtility.FromJsonOverwrite("{\"_loadPresetList\":\"Default\"}", app.GetComponent<ReleaseConfig>());
             // The phone's calibration panel (shown while calibrating) with its corner marks, the title bar's 3D status and the pose text.
             // The canvas holds the update check, whose dialogs open on it.
             var calibration = add(add(scene, "Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(UpdateManager)), "SlamCalibration",
@@ -77,13 +80,26 @@ namespace Player
             wire(purchases, "_makePayment", add(account, "MakePayment", typeof(RectTransform), typeof(Button)).GetComponent<Button>());
             wire(purchases, "_paymentDetails", add(account, "PaymentDetails", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
             add(account, "Checkout", typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(purchases.UI_UserCheckoutClicked);
-            app.GetComponent<GameManager>().ColorSettings = ScriptableObject.CreateInstance<AppColorsSettings>();
+            // GameManager's colour themes (ChangeColorTheme cycles through them): the default, also the current one, and a light one.
+            var light = ScriptableObject.CreateInstance<AppColorsSettings>();
+            light.SettingsName = "Light";
+            light.TextNormal = light.TextHeader = new Color(0.1f, 0.1f, 0.1f, 1f);
+            var block = ColorBlock.defaultColorBlock;
+            block.normalColor = new Color(0.85f, 0.85f, 0.85f, 1f);
+            light.button = light.toggle = light.presetbutton = light.menubuttonBg = block;
+            block.normalColor = new Color(0.2f, 0.2f, 0.2f, 1f);
+            light.menubuttonFg = block;
+            var g = app.GetComponent<GameManager>();
+            g.colorSettings = new[] { ScriptableObject.CreateInstance<AppColorsSettings>(), light };
+            g.ColorSettings = g.colorSettings[0];
             scene.SetActive(true);
             foreach (Transform root in scene.transform)
             {
                 root.SetParent(null);
             }
             Object.DestroyImmediate(scene);
+            // The scene's lighting (LightController) reads the 3D camera at start, before a calibration hands in its FOV and distance.
+            _ = RenderingOutParams.Instance.Camera3D;
         }
 
         private static void wire(Component component, string field, Object value)

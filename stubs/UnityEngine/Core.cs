@@ -306,7 +306,8 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, JToken> _values;
-        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        // Kept per user apart from the data folder, as Unity does: STUDIO_DATA_PATH does not move them.
+        static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "beldevik", "PlayerPrefs.json");
 
         static Dictionary<string, JToken> Values
         {
@@ -328,7 +329,7 @@ namespace UnityEngine
 
         public static void Save()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
         }
 
@@ -345,11 +346,11 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>Folder of the program's data: STUDIO_DATA_PATH, else a folder in the user's home.</summary>
-        public static string persistentDataPath =>
+        /// <summary>Folder of the program's data, made when missing as Unity does: STUDIO_DATA_PATH, else a folder in the user's home.</summary>
+        public static string persistentDataPath => Directory.CreateDirectory(
             Environment.GetEnvironmentVariable("STUDIO_DATA_PATH") is string p && p.Length > 0
                 ? p
-                : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".beldevik");
+                : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".beldevik")).FullName;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version => Environment.GetEnvironmentVariable("STUDIO_VERSION") is string v && v.Length > 0 ? v : "1.0.0";
 
