@@ -19,12 +19,12 @@ public class beldevikMenuButtonColorTheme : beldevikMenuButton
         _btn = GetComponentInChildren<SkinButtonWithDecor>();
         _btn.SetText(_gameManager.ColorSettings.SettingsName);
 
-        // Subscribed once in Awake but removed on every disable, so after re-enabling the label no
-        // longer follows the skin.
+        // Subscribed once in Awake and removed on destroy, so the label follows the skin across
+        // disables.
         _gameManager.SkinChanged += onSkinChanged;
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         _gameManager.SkinChanged -= onSkinChanged;
     }

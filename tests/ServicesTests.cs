@@ -96,6 +96,8 @@ namespace Tests
             Assert.False(Host.QuitRequested);
             Host.Frame(1);
             Assert.True(Host.QuitRequested);
+            TimeLimitControl.Instance.SetToday(DateTime.Now.Date.AddDays(1)); // the next day's count starts at 0, stored with its date
+            Assert.Equal(0, PlayerPrefs.GetInt("Today_elapsed_time"));
         }
 
         [Theory]

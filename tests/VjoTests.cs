@@ -73,6 +73,16 @@ namespace Tests
             Assert.Null(((VJONodeMultiSource)node("bg/source-switcher/b")).LiveSource);
             Assert.Equal(4, ((VJONodeMultiFx)node("bg/fx-switcher-1/fx1")).SelectedEffect);
             Assert.Equal(0f, level("bg/fx-switcher-1/fx2"));
+
+            // Chosen back during the next fade: applied once it ends.
+            bg.SetParam("source", "2");
+            bg.SetParam("fx1", "5");
+            Frames(1);
+            bg.SetParam("source", "3");
+            bg.SetParam("fx1", "4");
+            Frames(3, 1f);
+            Assert.EndsWith("/bleepyblocks", indexId("bg/source-switcher"));
+            Assert.Equal(4, ((VJONodeMultiFx)node("bg/fx-switcher-1/fx1")).SelectedEffect);
         }
 
         [Fact]

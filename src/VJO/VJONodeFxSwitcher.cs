@@ -58,7 +58,7 @@ namespace VJO {
     }
 
     /// <summary>
-    /// A non-instant request is dropped while a fade runs or when it equals the last requested
+    /// A non-instant request is declined while a fade runs or when it equals the last requested
     /// effect; returning false stops the index change from being reported.
     /// </summary>
     protected override bool onSetSelectedIndex(int selectedFx, bool instant) {
@@ -74,8 +74,7 @@ namespace VJO {
         return true;
       }
       
-      // The dropped request is not queued, so it is lost even though the index parameter already
-      // shows it.
+      // Declined without a change: the base asks again next frame.
       if (_changingStartTime >= 0) {
         return false;
       }

@@ -8,10 +8,10 @@ namespace VJO {
     }
 
     /// <summary>
-    /// float.Parse is culture-dependent, so "0.5" can fail where the decimal separator is a comma.
+    /// Parsed invariant, as the value's writers write it, whatever the machine's decimal separator.
     /// </summary>
     protected override void onValueFromString() {
-      _value = float.Parse(_lastValueAsString);
+      _value = float.Parse(_lastValueAsString, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void Apply(Material mat) {

@@ -61,15 +61,16 @@ namespace VJO {
       // Reacts only to a change of the stored integer, so requesting the same index twice in a row
       // does nothing.
       if (_prevValueIndex != _paramIndex.Value) {
-        _prevValueIndex = _paramIndex.Value;
-
         // Index 0 cannot be requested instantly, because -0 equals 0.
-        var instant = _prevValueIndex < 0;
-        var index = instant ? -_prevValueIndex : _prevValueIndex;
+        var instant = _paramIndex.Value < 0;
+        var index = instant ? -_paramIndex.Value : _paramIndex.Value;
         var r = onSetSelectedIndex(index, instant);
 
-        // Listeners hear of the change only when the subclass accepted it.
+        // The request counts as handled, and listeners hear of it, only when the subclass accepted
+        // it; a declined one (during a fade) is asked again each frame, so the newest applies when
+        // the fade ends.
         if (r) {
+          _prevValueIndex = _paramIndex.Value;
           updateIndexIdentifierParam();
           InvokeParamValueChanged(_paramIndex);
         }

@@ -17,8 +17,9 @@ namespace belnevia
         {
             try
             {
-                // File names are lowercased, so names differing only in case share one cache file.
-                string fullPath = Path.Combine(Application.persistentDataPath, CACHED_OBJECTS_DIR, fileName.ToLowerInvariant());
+                // File names are lowercased, so names differing only in case share one cache file; a
+                // folder in the name (a rooted one too) stays as spelled.
+                string fullPath = Path.Combine(Application.persistentDataPath, CACHED_OBJECTS_DIR, Path.GetDirectoryName(fileName), Path.GetFileName(fileName).ToLowerInvariant());
                 Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
                 return fullPath;
             }

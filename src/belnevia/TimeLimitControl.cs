@@ -67,8 +67,8 @@ namespace belnevia
             if (lastDay.Date < _currentDay)
             {
                 _todayElapsedMinutes = 0;
-                // Only the date is written here; the reset count reaches PlayerPrefs at the next
-                // minute tick.
+                // The reset count is written with the date, so no earlier day's count stands under it.
+                PlayerPrefs.SetInt(ELAPSED_TIME_PREF, _todayElapsedMinutes);
                 PlayerPrefs.SetString(LAST_DAY_PREF, _currentDay.ToString("yyyy-MM-dd"));
             }
             else
