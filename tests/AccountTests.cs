@@ -38,7 +38,7 @@ namespace Tests
             Debug.Logged += (m, t) => _logs.Add(m);
         }
 
-        // The dialogs open under MeshvalleySubscript's object: the Player's scene has no Canvas.
+        // The dialogs open on the app's canvas.
         static GameObject Find(string path) => GameObject.Find("Canvas/" + path);
         static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
         static Button Button(string path) => Find(path).GetComponent<Button>();

@@ -57,14 +57,6 @@ namespace Tests
             return task.Result;
         }
 
-        static GameObject Node(string name, Transform parent, params Type[] components)
-        {
-            var node = new GameObject(name, typeof(RectTransform));
-            node.transform.SetParent(parent, false);
-            foreach (var type in components) node.AddComponent(type);
-            return node;
-        }
-
         static string Catalogue(ExternalResourceProvider erp) =>
             string.Join(",", erp.GetMeltazaItems().Select(i => i.name)) + "|" + string.Join(",", erp.GetMeltazaCategories().Select(c => c.name))
             + "|" + string.Join(",", erp.GetMeltazaLicenses().Select(l => l.name));
@@ -125,23 +117,23 @@ namespace Tests
             var root = new GameObject("Marketplace", typeof(RectTransform));
             root.SetActive(false);
             ((RectTransform)root.transform).sizeDelta = new Vector2(300, 500);
-            var cell = Node("Thumbnail", root.transform, typeof(GalleryThumbnail));
-            Set(cell.GetComponent<GalleryThumbnail>(), "_img", Node("Image", cell.transform, typeof(RawImage)).GetComponent<RawImage>());
-            Set(cell.GetComponent<GalleryThumbnail>(), "_header", Node("Header", cell.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-            Set(cell.GetComponent<GalleryThumbnail>(), "_progress", Node("Progress", cell.transform, typeof(LoadingAnimation)));
-            var search = Node("Search", root.transform, typeof(SearchFilter)).GetComponent<SearchFilter>();
-            Node("Text", search.transform, typeof(TMP_InputField));
-            search.LicenseDropdown = Node("Licences", search.transform, typeof(TMP_MultiDropdown)).GetComponent<TMP_MultiDropdown>();
-            search.CategoryDropdown = Node("Categories", search.transform, typeof(TMP_MultiDropdown)).GetComponent<TMP_MultiDropdown>();
-            search.DateDropdown = Node("Date", search.transform, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
-            var scrollView = (RectTransform)Node("ScrollView", root.transform).transform;
+            var cell = Child(root.transform, "Thumbnail", true, typeof(GalleryThumbnail));
+            Set(cell.GetComponent<GalleryThumbnail>(), "_img", Child(cell.transform, "Image", true, typeof(RawImage)).GetComponent<RawImage>());
+            Set(cell.GetComponent<GalleryThumbnail>(), "_header", Child(cell.transform, "Header", true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(cell.GetComponent<GalleryThumbnail>(), "_progress", Child(cell.transform, "Progress", true, typeof(LoadingAnimation)));
+            var search = Child(root.transform, "Search", true, typeof(SearchFilter)).GetComponent<SearchFilter>();
+            Child(search.transform, "Text", true, typeof(TMP_InputField));
+            search.LicenseDropdown = Child(search.transform, "Licences", true, typeof(TMP_MultiDropdown)).GetComponent<TMP_MultiDropdown>();
+            search.CategoryDropdown = Child(search.transform, "Categories", true, typeof(TMP_MultiDropdown)).GetComponent<TMP_MultiDropdown>();
+            search.DateDropdown = Child(search.transform, "Date", true, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
+            var scrollView = (RectTransform)Child(root.transform, "ScrollView", true).transform;
             (scrollView.anchorMin, scrollView.anchorMax, scrollView.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
             var gallery = root.AddComponent<MeltazaGallery>();
             gallery.viewport = gallery.galleryContent = scrollView;
-            gallery.gridLayout = Node("Grid", scrollView, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>();
+            gallery.gridLayout = Child(scrollView, "Grid", true, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>();
             gallery.galleryGridContent = (RectTransform)gallery.gridLayout.transform;
             (gallery.ThumbnailSize, gallery.thumbnailPrefab, gallery.ScrollViewRect) = (100, cell, scrollView);
-            (gallery.SearchToggleUI, gallery.SearchOptionsUI) = (Node("SearchToggle", root.transform), search.gameObject);
+            (gallery.SearchToggleUI, gallery.SearchOptionsUI) = (Child(root.transform, "SearchToggle", true), search.gameObject);
             root.SetActive(true);
             string shown() => string.Join(",", gallery.galleryGridContent.GetComponentsInChildren<GalleryThumbnail>().Select(t => t.ID));
             Until(() => shown() == "scene-cube,scene-pyramid,scene-floor"
@@ -187,8 +179,8 @@ namespace Tests
             var menu = root.AddComponent<AppContextMenu>();
             foreach (var name in new[] { "_presetContextMenu", "_galleryContextMenu" })
             {
-                var buttons = Node(name, root.transform, typeof(Image), typeof(ContextMenuButton));
-                var item = Node("Item", buttons.transform, typeof(TextMeshProUGUI), typeof(ContextMenuItem));
+                var buttons = Child(root.transform, name, true, typeof(Image), typeof(ContextMenuButton));
+                var item = Child(buttons.transform, "Item", true, typeof(TextMeshProUGUI), typeof(ContextMenuItem));
                 item.SetActive(false);
                 Set(item.GetComponent<ContextMenuItem>(), "_text", item.GetComponent<TextMeshProUGUI>());
                 Set(buttons.GetComponent<ContextMenuButton>(), "ItemSample", item.GetComponent<ContextMenuItem>());

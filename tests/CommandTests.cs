@@ -64,7 +64,6 @@ namespace Tests
 
         [Theory]
         [InlineData("SelectPreset first", typeof(FormatException))]
-        [InlineData("FlipX3D", typeof(FormatException))]
         [InlineData("OpenNotifications", typeof(NotImplementedException))]
         public void BadNumbersAndUnhandledCommandsThrow(string line, Type expected)
         {

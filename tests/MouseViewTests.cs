@@ -9,13 +9,6 @@ namespace Tests
 {
     public class MouseViewTests : Scene
     {
-        static GameObject child(string name, Transform parent, params System.Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent);
-            return go;
-        }
-
         [Fact]
         public void MouseDragsMoveSpinAndZoomTheSelectedPresetThatDrivesTheModelAndTheHints()
         {
@@ -25,12 +18,12 @@ namespace Tests
             var camera = GameObject.Find("3D Camera").transform;
             var threeD = GameObject.Find("3D").transform;
             var apply = threeD.gameObject.AddComponent<ApplyHierarchyTransform>();
-            apply.ApplyCustomPosition = child("Position", threeD).transform;
-            apply.ApplySlamPositionAndRotation = child("Slam", apply.ApplyCustomPosition).transform;
-            apply.ApplyCustomRotation = child("Rotation", apply.ApplySlamPositionAndRotation).transform;
+            apply.ApplyCustomPosition = Child(threeD, "Position", true).transform;
+            apply.ApplySlamPositionAndRotation = Child(apply.ApplyCustomPosition, "Slam", true).transform;
+            apply.ApplyCustomRotation = Child(apply.ApplySlamPositionAndRotation, "Rotation", true).transform;
             var hints = new GameObject("Hints").AddComponent<ShowInstructions>();
-            (hints.LeftInstructions, hints.RightInstructions) = (child("Left", hints.transform), child("Right", hints.transform));
-            hints.DefaultInstructions = child("Default", hints.transform, typeof(TextMeshProUGUI));
+            (hints.LeftInstructions, hints.RightInstructions) = (Child(hints.transform, "Left", true), Child(hints.transform, "Right", true));
+            hints.DefaultInstructions = Child(hints.transform, "Default", true, typeof(TextMeshProUGUI));
             var gizmo = new GameObject("Gizmo", typeof(RectTransform), typeof(Image)).AddComponent<DrawGizmo>();
             gizmo.OnlyIfRightClicked = true;
             new GameObject("Info").AddComponent<PanelInfo>();

@@ -28,37 +28,30 @@ namespace Tests
             ConsoleInput.Handle("ResetPresets"); // one preset rather than the start-up list
         }
 
-        static T Add<T>(Transform parent, params Type[] more) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name, more.Prepend(typeof(RectTransform)).Append(typeof(T)).ToArray());
-            go.transform.SetParent(parent, false);
-            return go.GetComponent<T>();
-        }
-
         /// <summary>The preset list and the context menu, wired as in the scene.</summary>
         static UIPresetButton[] List()
         {
             var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform;
             var prefabs = new GameObject("prefabs");
             prefabs.SetActive(false);
-            var b = Add<UIPresetButton>(prefabs.transform, typeof(LayoutElement), typeof(Button));
-            Add<TextMeshProUGUI>(b.transform);
-            Add<DragButton>(b.transform);
-            b._selectionBorder = Add<Image>(b.transform);
-            b._liveImage = Add<RawImage>(b.transform);
-            b._3dObject = Add<RawImage>(b.transform);
-            Set(b, "_thumbnail", Add<RawImage>(b.transform));
-            var list = Add<PresetsReordableList>(canvas);
+            var b = Child(prefabs.transform, "UIPresetButton", true, typeof(LayoutElement), typeof(Button), typeof(UIPresetButton)).GetComponent<UIPresetButton>();
+            Child(b.transform, "TextMeshProUGUI", true, typeof(TextMeshProUGUI));
+            Child(b.transform, "DragButton", true, typeof(DragButton));
+            b._selectionBorder = Child(b.transform, "Image", true, typeof(Image)).GetComponent<Image>();
+            b._liveImage = Child(b.transform, "RawImage", true, typeof(RawImage)).GetComponent<RawImage>();
+            b._3dObject = Child(b.transform, "RawImage", true, typeof(RawImage)).GetComponent<RawImage>();
+            Set(b, "_thumbnail", Child(b.transform, "RawImage", true, typeof(RawImage)).GetComponent<RawImage>());
+            var list = Child(canvas, "PresetsReordableList", true, typeof(PresetsReordableList)).GetComponent<PresetsReordableList>();
             Set(list, "PresetButtonPrefab", b.gameObject);
             Set(list, "content", list.transform);
-            Set(list, "_separator", Add<RectTransform>(list.transform));
-            var menu = Add<AppContextMenu>(canvas, typeof(CanvasGroup));
+            Set(list, "_separator", (RectTransform)Child(list.transform, "RectTransform", true).transform);
+            var menu = Child(canvas, "AppContextMenu", true, typeof(CanvasGroup), typeof(AppContextMenu)).GetComponent<AppContextMenu>();
             Set(menu, "cg", menu.GetComponent<CanvasGroup>());
             foreach (var field in new[] { "_presetContextMenu", "_galleryContextMenu" })
             {
-                var items = Add<ContextMenuButton>(menu.transform, typeof(Image));
-                var item = Add<ContextMenuItem>(items.transform);
-                Set(item, "_text", Add<TextMeshProUGUI>(item.transform));
+                var items = Child(menu.transform, "ContextMenuButton", true, typeof(Image), typeof(ContextMenuButton)).GetComponent<ContextMenuButton>();
+                var item = Child(items.transform, "ContextMenuItem", true, typeof(ContextMenuItem)).GetComponent<ContextMenuItem>();
+                Set(item, "_text", Child(item.transform, "TextMeshProUGUI", true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
                 item.gameObject.SetActive(false);
                 Set(items, "ItemSample", item);
                 Set(menu, field, items);

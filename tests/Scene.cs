@@ -35,6 +35,18 @@ namespace Tests
             t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
 
+        /// <summary>A scene object under parent (a root when null) with a RectTransform and the components; built inactive when active is
+        /// false, so that its scene values go in before its Awake.</summary>
+        protected static GameObject Child(Transform parent, string name, bool active, params Type[] components)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            go.transform.SetParent(parent, false);
+            foreach (var type in components) go.AddComponent(type);
+            go.SetActive(active);
+            return go;
+        }
+
         /// <summary>Frames until done (what the server and the thread pool answer comes in between), for at most 20 s.</summary>
         protected static void Until(Func<bool> done, float advanceSeconds = 0f)
         {

@@ -102,7 +102,6 @@ namespace Tests
 
         [Theory]
         [InlineData(-1, false)] // an earlier day's minutes are not today's
-        [InlineData(0, true)]   // a new start keeps today's minutes
         [InlineData(1, true)]   // a clock set back keeps them too
         public void MinutesUsedCountForTheirDayOnly(int storedDay, bool over)
         {

@@ -23,17 +23,6 @@ namespace Tests
             return GameManager.Instance;
         }
 
-        // A scene object, built inactive so that its scene values are in place before its Awake.
-        static GameObject Obj(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.SetActive(false);
-            go.transform.SetParent(parent, false);
-            ((RectTransform)go.transform).sizeDelta = new Vector2(60, 40);
-            foreach (var c in components) go.AddComponent(c);
-            return go;
-        }
-
         static GameObject On(GameObject go)
         {
             go.SetActive(true);
@@ -53,12 +42,12 @@ namespace Tests
         {
             var g = Start();
             var bar = GameObject.Find("TitleBar").transform;
-            var text = On(Obj(bar, "label", typeof(TextMeshProUGUI), typeof(SkinText))).GetComponent<TMP_Text>();
-            var theme = On(Obj(bar, "theme", typeof(beldevikMenuButtonColorTheme)));
-            var button = Obj(bar, "ok", typeof(Button), typeof(SkinButton));
-            On(Obj(button.transform, "label", typeof(TextMeshProUGUI)));
-            var toggle = On(Obj(bar, "toggle", typeof(Toggle), typeof(SkinToggle))).GetComponent<Toggle>();
-            var item = On(Obj(bar, "item", typeof(ContextMenuItem))).GetComponent<ContextMenuItem>();
+            var text = Child(bar, "label", true, typeof(TextMeshProUGUI), typeof(SkinText)).GetComponent<TMP_Text>();
+            var theme = Child(bar, "theme", true, typeof(beldevikMenuButtonColorTheme));
+            var button = Child(bar, "ok", false, typeof(Button), typeof(SkinButton));
+            Child(button.transform, "label", true, typeof(TextMeshProUGUI));
+            var toggle = Child(bar, "toggle", true, typeof(Toggle), typeof(SkinToggle)).GetComponent<Toggle>();
+            var item = Child(bar, "item", true, typeof(ContextMenuItem)).GetComponent<ContextMenuItem>();
             On(button);
             Frames(1);
             Assert.Equal(g.colorSettings[0].button.normalColor, button.GetComponent<Button>().colors.normalColor);
@@ -78,20 +67,20 @@ namespace Tests
         {
             var g = Start();
             var bar = GameObject.Find("TitleBar").transform;
-            var panels = Obj(GameObject.Find("PropertyPanels").transform, "panels", typeof(PropertyPanels));
-            var p = Enumerable.Range(0, 5).Select(i => Obj(panels.transform, "p" + i)).ToArray();
+            var panels = Child(GameObject.Find("PropertyPanels").transform, "panels", false, typeof(PropertyPanels));
+            var p = Enumerable.Range(0, 5).Select(i => Child(panels.transform, "p" + i, false)).ToArray();
             var pp = panels.GetComponent<PropertyPanels>();
             (pp.PropertyPanel3D, pp.PropertyPanelFX, pp.PropertyPanelBgSrc, pp.PropertyPanelBgFx1, pp.PropertyPanelBgFx2) = (p[0], p[1], p[2], p[3], p[4]);
-            var mirror = Obj(bar, "mirror", typeof(SkinToggle), typeof(FlipXControl));
-            On(Obj(mirror.transform, "toggle", typeof(Toggle)));
-            On(Obj(mirror.transform, "label", typeof(TextMeshProUGUI)));
+            var mirror = Child(bar, "mirror", false, typeof(SkinToggle), typeof(FlipXControl));
+            Child(mirror.transform, "toggle", true, typeof(Toggle));
+            Child(mirror.transform, "label", true, typeof(TextMeshProUGUI));
             mirror.GetComponent<FlipXControl>().TypeFlipX = FlipXControl.FlipXType.ui;
-            var go = Obj(bar, "bgsrc", typeof(PropertyPanelButton));
+            var go = Child(bar, "bgsrc", false, typeof(PropertyPanelButton));
             var b = go.GetComponent<PropertyPanelButton>();
             b._panelTypes = new[] { GameManager.PropertyPanels.PropertyPanelBgSrc };
             (b.LeftClickCommand, b.LeftClickCommandValue1) = (Commands.PropertyPanel, "2");
             (b.ShiftLeftClickCommand, b.ShiftLeftClickCommandValue1) = (Commands.FlipXUI, "-1");
-            b.RightClickPanel = Obj(bar, "menu");
+            b.RightClickPanel = Child(bar, "menu", false);
             On(panels);
             On(mirror);
             On(go);
@@ -126,17 +115,17 @@ namespace Tests
             var logs = new List<string>();
             Debug.Logged += (m, t) => logs.Add(m);
             // The scene's menu prefabs: a top button, a submenu and its buttons.
-            var prefabs = Obj(null, "prefabs").transform;
-            var item = On(Obj(prefabs, "item", typeof(SubmenuButton))).GetComponent<SubmenuButton>();
-            var sub = On(Obj(prefabs, "submenu", typeof(Submenu))).GetComponent<Submenu>();
-            var top = On(Obj(prefabs, "top", typeof(MainMenuButton))).GetComponent<MainMenuButton>();
+            var prefabs = Child(null, "prefabs", false).transform;
+            var item = Child(prefabs, "item", true, typeof(SubmenuButton)).GetComponent<SubmenuButton>();
+            var sub = Child(prefabs, "submenu", true, typeof(Submenu)).GetComponent<Submenu>();
+            var top = Child(prefabs, "top", true, typeof(MainMenuButton)).GetComponent<MainMenuButton>();
             foreach (var b in new MenuButton[] { item, top })
-                (b.label, b.submenuPrefab) = (Obj(b.transform, "label", typeof(TextMeshProUGUI)).GetComponent<TMP_Text>(), sub);
-            item.submenuAvailable = Obj(item.transform, "more", typeof(Image)).GetComponent<Image>();
-            Wire(top, ("iconImage", Obj(top.transform, "icon", typeof(Image)).GetComponent<Image>()));
+                (b.label, b.submenuPrefab) = (Child(b.transform, "label", false, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>(), sub);
+            item.submenuAvailable = Child(item.transform, "more", false, typeof(Image)).GetComponent<Image>();
+            Wire(top, ("iconImage", Child(top.transform, "icon", false, typeof(Image)).GetComponent<Image>()));
             sub.prefab = item;
             var canvas = GameObject.Find("Canvas"); // the app's canvas, which menus open on
-            On(Obj(canvas.transform, "MainMenu", typeof(MainMenu))).GetComponent<MainMenu>().PrefabMainMenuButton = top;
+            Child(canvas.transform, "MainMenu", true, typeof(MainMenu)).GetComponent<MainMenu>().PrefabMainMenuButton = top;
             On(canvas);
             Frames(2);
 
@@ -159,9 +148,9 @@ namespace Tests
 
         static ContextMenuButton ContextMenu(Transform parent, string name)
         {
-            var menu = Obj(parent, name, typeof(Image), typeof(ContextMenuButton));
-            var sample = Obj(menu.transform, "item", typeof(Image), typeof(ContextMenuItem)).GetComponent<ContextMenuItem>();
-            Wire(sample, ("_text", On(Obj(sample.transform, "text", typeof(TextMeshProUGUI))).GetComponent<TextMeshProUGUI>()), ("_image", sample.GetComponent<Image>()));
+            var menu = Child(parent, name, false, typeof(Image), typeof(ContextMenuButton));
+            var sample = Child(menu.transform, "item", false, typeof(Image), typeof(ContextMenuItem)).GetComponent<ContextMenuItem>();
+            Wire(sample, ("_text", Child(sample.transform, "text", true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>()), ("_image", sample.GetComponent<Image>()));
             return Wire(On(menu).GetComponent<ContextMenuButton>(), ("ItemSample", sample));
         }
 
@@ -169,15 +158,15 @@ namespace Tests
         public void ContextMenuItemsRunTheirActionsAndAClickOutsideClosesIt()
         {
             Start();
-            var go = Obj(null, "ContextMenu", typeof(CanvasGroup), typeof(AppContextMenu));
+            var go = Child(null, "ContextMenu", false, typeof(CanvasGroup), typeof(AppContextMenu));
             var cm = go.GetComponent<AppContextMenu>();
             var cg = go.GetComponent<CanvasGroup>();
             var presetMenu = ContextMenu(go.transform, "preset");
             var galleryMenu = ContextMenu(go.transform, "gallery");
             Wire(cm, ("cg", cg), ("_presetContextMenu", presetMenu), ("_galleryContextMenu", galleryMenu));
             On(go);
-            var customizer = Obj(null, "customizer");
-            On(Obj(null, "listener", typeof(CustomizePresetListener))).GetComponent<CustomizePresetListener>().PresetCustomizerPanel = customizer;
+            var customizer = Child(null, "customizer", false);
+            Child(null, "listener", true, typeof(CustomizePresetListener)).GetComponent<CustomizePresetListener>().PresetCustomizerPanel = customizer;
             Frames(1);
             var left = new PointerEventData(null) { button = PointerEventData.InputButton.Left };
 
@@ -204,15 +193,15 @@ namespace Tests
         public void ToastsAndNotificationsShowAsBubblesAndAnUnreadBadge()
         {
             Start();
-            var prefab = Obj(Obj(null, "prefabs").transform, "bubble", typeof(NotificationBubble));
-            Wire(prefab.GetComponent<NotificationBubble>(), ("messageText", Obj(prefab.transform, "text", typeof(TextMeshProUGUI)).GetComponent<TMP_Text>()));
-            var panel = Obj(null, "Notifications", typeof(NotificationsPanel));
-            var list = On(Obj(panel.transform, "list"));
+            var prefab = Child(Child(null, "prefabs", false).transform, "bubble", false, typeof(NotificationBubble));
+            Wire(prefab.GetComponent<NotificationBubble>(), ("messageText", Child(prefab.transform, "text", false, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>()));
+            var panel = Child(null, "Notifications", false, typeof(NotificationsPanel));
+            var list = Child(panel.transform, "list", true);
             panel.GetComponent<NotificationsPanel>().bubblePrefab = On(prefab).GetComponent<NotificationBubble>();
             On(Wire(panel.GetComponent<NotificationsPanel>(), ("NotificationList", list)).gameObject);
-            var bell = Obj(GameObject.Find("TitleBar").transform, "notifications", typeof(beldevikMenuButtonNotifications));
-            var count = Obj(bell.transform, "count");
-            var label = Obj(count.transform, "label", typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
+            var bell = Child(GameObject.Find("TitleBar").transform, "notifications", false, typeof(beldevikMenuButtonNotifications));
+            var count = Child(bell.transform, "count", false);
+            var label = Child(count.transform, "label", false, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
             On(Wire(bell.GetComponent<beldevikMenuButtonNotifications>(), ("Notificationscount", count), ("countLabel", label)).gameObject);
             Frames(1);
             Assert.False(count.activeSelf);
@@ -237,19 +226,19 @@ namespace Tests
         public void SmallWidgetsDoWhatTheirSummariesSay()
         {
             Start();
-            var ui = Obj(null, "Settings").transform;
-            var search = On(Obj(ui, "search", typeof(TMP_InputField), typeof(InputFieldTrigger))).GetComponent<TMP_InputField>();
-            var logo = Obj(ui, "logo");
-            Wire(On(Obj(ui, "logoButton", typeof(Image), typeof(ButtonTogglePressed))).GetComponent<ButtonTogglePressed>(), ("_toggleGameObject", logo));
-            var resend = Obj(ui, "resend", typeof(Button), typeof(InactiveButtonTimer));
-            var caption = On(Obj(resend.transform, "caption", typeof(TextMeshProUGUI))).GetComponent<TMP_Text>();
+            var ui = Child(null, "Settings", false).transform;
+            var search = Child(ui, "search", true, typeof(TMP_InputField), typeof(InputFieldTrigger)).GetComponent<TMP_InputField>();
+            var logo = Child(ui, "logo", false);
+            Wire(Child(ui, "logoButton", true, typeof(Image), typeof(ButtonTogglePressed)).GetComponent<ButtonTogglePressed>(), ("_toggleGameObject", logo));
+            var resend = Child(ui, "resend", false, typeof(Button), typeof(InactiveButtonTimer));
+            var caption = Child(resend.transform, "caption", true, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
             caption.text = "Resend";
             On(resend);
-            var slider = Obj(ui, "brightness", typeof(SliderWithInput));
-            On(Obj(slider.transform, "slider", typeof(Slider)));
-            On(Obj(slider.transform, "input", typeof(TMP_InputField)));
+            var slider = Child(ui, "brightness", false, typeof(SliderWithInput));
+            Child(slider.transform, "slider", true, typeof(Slider));
+            Child(slider.transform, "input", true, typeof(TMP_InputField));
             On(slider);
-            On(Obj(ui, "close", typeof(CloseAppButton)));
+            Child(ui, "close", true, typeof(CloseAppButton));
             On(ui.gameObject);
             Frames(1);
 

@@ -19,13 +19,6 @@ namespace Tests
         static string indexId(string id) => node(id).GetParam(VJONodeSwitcher.ParamNameIndexIdentifier).GetValueAsString();
         static float level(string id) => ((VJONodeParamFloat)node(id).GetParam("_Level")).Value;
 
-        static T child<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
-        }
-
         /// <summary>Starts the program and lets the start-up list load and the start fades end.</summary>
         static void start()
         {
@@ -91,12 +84,12 @@ namespace Tests
             start();
             var prefabs = new GameObject("prefabs");
             prefabs.SetActive(false);
-            var element = child<NodeElementUi>(prefabs, "NodeElement").gameObject;
+            var element = Child(prefabs.transform, "NodeElement", true, typeof(NodeElementUi));
             var panel = new GameObject("VJO", typeof(RectTransform));
             panel.SetActive(false);
             new GameObject("VJOUI").AddComponent<VJOEngineUI>().VJO = panel;
             var ids = (VJOEngineHelper.VJONodeIdentifiers[])Enum.GetValues(typeof(VJOEngineHelper.VJONodeIdentifiers));
-            var lists = ids.Select(id => child<VjoNodeListUi>(panel, id.ToString())).ToArray();
+            var lists = ids.Select(id => Child(panel.transform, id.ToString(), true, typeof(VjoNodeListUi)).GetComponent<VjoNodeListUi>()).ToArray();
             for (int i = 0; i < ids.Length; i++)
             {
                 lists[i].NodeIdentifier = ids[i];
@@ -124,19 +117,19 @@ namespace Tests
             var go = new GameObject("CameraDialog", typeof(RectTransform));
             go.SetActive(false);
             var dialog = go.AddComponent<CameraDialog>();
-            var cameras = child<TMP_Dropdown>(go, "cameras");
+            var cameras = Child(go.transform, "cameras", true, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
             cameras.onValueChanged.AddListener(_ => dialog.SelectCamera_UI());
             Set(dialog, "_cameraDropdown", cameras);
             foreach (var name in new[] { "Brightness", "Contrast", "Saturation", "Hue" })
             {
-                var s = child<SliderWithInput>(go, name);
-                child<Slider>(s.gameObject, "slider").onValueChanged.AddListener(s.UpdateInputOnSliderValueChange_UI);
-                child<TMP_InputField>(s.gameObject, "input");
-                Set(s, "_topLabel", child<TextMeshProUGUI>(s.gameObject, "label"));
+                var s = Child(go.transform, name, true, typeof(SliderWithInput)).GetComponent<SliderWithInput>();
+                Child(s.transform, "slider", true, typeof(Slider)).GetComponent<Slider>().onValueChanged.AddListener(s.UpdateInputOnSliderValueChange_UI);
+                Child(s.transform, "input", true, typeof(TMP_InputField));
+                Set(s, "_topLabel", Child(s.transform, "label", true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
                 Set(dialog, "_camera" + name + "Slider", s);
             }
-            Set(dialog, "_webCamImage", child<RawImage>(go, "webcam"));
-            Set(dialog, "_outImage", child<RawImage>(go, "out"));
+            Set(dialog, "_webCamImage", Child(go.transform, "webcam", true, typeof(RawImage)).GetComponent<RawImage>());
+            Set(dialog, "_outImage", Child(go.transform, "out", true, typeof(RawImage)).GetComponent<RawImage>());
             go.SetActive(true);
             Frames(1);
 
@@ -213,8 +206,8 @@ namespace Tests
             var go = new GameObject("StreamOut", typeof(RectTransform));
             go.SetActive(false);
             go.AddComponent<SkinToggle>();
-            var toggle = child<Toggle>(go, "toggle");
-            child<TextMeshProUGUI>(go, "label");
+            var toggle = Child(go.transform, "toggle", true, typeof(Toggle)).GetComponent<Toggle>();
+            Child(go.transform, "label", true, typeof(TextMeshProUGUI));
             go.AddComponent<StreamToBeldevikControl>();
             go.SetActive(true);
             sent = VirtualCamera.FrameCount;

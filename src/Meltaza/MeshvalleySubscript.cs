@@ -157,13 +157,6 @@ namespace Meltaza
 
         private void showLoginDialog()
         {
-            // Without the dialog prefab (headless runs) there is nothing to show and nobody signs in.
-            if (Resources.Load<Transform>(MeltazaConstStrings.MELTAZA_LOGIN2FA_DIALOG_PREFAB) == null)
-            {
-                Debug.LogWarning(name + ": no sign-in dialog, nobody is signed in");
-                return;
-            }
-
             Canvas canvas = FindObjectOfType<Canvas>();
             LoginDialog.ShowLoginDialog(_manager, canvas != null ? canvas.transform : transform, onLoginPassed);
         }

@@ -11,8 +11,7 @@ namespace melsator
     /// Loads the texture maps linked to a catalogue material. The usage of each of the material's
     /// links names the map it fills (albedo, normal, metal, rough, ambient occlusion or alpha); the
     /// linked item's file is downloaded through the provider (hash-checked and cached there) and
-    /// decoded. With cacheRaw the file's bytes are also kept beside the item's cache, as
-    /// "_tex." plus its extension, and read from there next time.
+    /// decoded.
     /// </summary>
     public class MeltazaTextureManager
     {
@@ -54,12 +53,10 @@ namespace melsator
         }
 
         private readonly HighLevelPublicAPIProvider _requestProvider;
-        private readonly bool _cacheRaw;
 
         public MeltazaTextureManager(HighLevelPublicAPIProvider requestProvider, bool cacheRaw)
         {
             _requestProvider = requestProvider;
-            _cacheRaw = cacheRaw;
         }
 
         /// <summary>
@@ -134,38 +131,19 @@ namespace melsator
 
         private async Task<Texture2D> loadTexture(Item item)
         {
-            string path = rawFilePath(item);
-            byte[] data = _cacheRaw && File.Exists(path) ? File.ReadAllBytes(path) : null;
-            if (data == null)
+            if (_requestProvider == null)
             {
-                if (_requestProvider == null)
-                {
-                    return null;
-                }
-
-                var response = await _requestProvider.DownloadItemData(item);
-                if (response.IsError)
-                {
-                    Debug.LogWarning("Texture download failed: " + response.Message);
-                    return null;
-                }
-                data = response.Data;
-
-                if (_cacheRaw)
-                {
-                    try
-                    {
-                        Directory.CreateDirectory(Path.GetDirectoryName(path));
-                        File.WriteAllBytes(path, data);
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogWarning("Texture could not be kept: " + e.Message);
-                    }
-                }
+                return null;
             }
 
-            var texture = await TextureImporter.ImportTexture(data, TextureImporter.GetImageFormatFromExtention(extensionOf(item)));
+            var response = await _requestProvider.DownloadItemData(item);
+            if (response.IsError)
+            {
+                Debug.LogWarning("Texture download failed: " + response.Message);
+                return null;
+            }
+
+            var texture = await TextureImporter.ImportTexture(response.Data, TextureImporter.GetImageFormatFromExtention(extensionOf(item)));
             if (texture != null)
             {
                 texture.name = item.name;

@@ -260,8 +260,7 @@ namespace Server
         }
 
         /// <summary>
-        /// Items that pass every filter the body sets: client, types, name (part, any case), mimeType, published,
-        /// all of tags, userAttributeTemplate.
+        /// Items that pass every filter the body sets: client, types, all of tags, userAttributeTemplate.
         /// </summary>
         internal JsonArray Query(JsonObject filter)
         {
@@ -269,10 +268,8 @@ namespace Server
             string[] list(JsonNode node) => (node as JsonArray ?? new JsonArray()).Select(text).ToArray();
             bool matches(JsonObject item, string key) => text(filter[key]) == "" || text(filter[key]) == text(item[key]);
             var found = Items.Values.Where(item =>
-                matches(item, "client") && matches(item, "mimeType") && matches(item, "userAttributeTemplate")
+                matches(item, "client") && matches(item, "userAttributeTemplate")
                 && (list(filter["types"]).Length == 0 || list(filter["types"]).Contains(text(item["type"])))
-                && text(item["name"]).Contains(text(filter["name"]), StringComparison.OrdinalIgnoreCase)
-                && ((bool?)filter["published"] != true || (bool?)item["published"] == true)
                 && list(filter["tags"]).All(list(item["tags"]).Contains));
             return new JsonArray(found.Select(item => item.DeepClone()).ToArray());
         }
