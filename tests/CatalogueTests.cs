@@ -173,7 +173,6 @@ namespace Tests
         /// <summary>The context menu of a gallery item, wired as the scene's.</summary>
         static AppContextMenu ContextMenu()
         {
-            GameManager.Instance.ColorSettings = ScriptableObject.CreateInstance<AppColorsSettings>();
             var root = new GameObject("ContextMenu", typeof(RectTransform), typeof(CanvasGroup));
             root.SetActive(false);
             var menu = root.AddComponent<AppContextMenu>();

@@ -56,7 +56,6 @@ namespace Tests
                 Set(items, "ItemSample", item);
                 Set(menu, field, items);
             }
-            GameManager.Instance.ColorSettings = ScriptableObject.CreateInstance<AppColorsSettings>();
             Frames(2);
             return list.GetComponentsInChildren<UIPresetButton>();
         }
