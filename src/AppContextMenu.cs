@@ -154,7 +154,7 @@ public class AppContextMenu : norsavio.Singleton<AppContextMenu>, IPointerDownHa
 
     /// <summary>
     /// async void: an exception after the await is not seen by any caller. If the menu was closed
-    /// during the await, the results still arrive here.
+    /// during the await, the results are dropped.
     /// </summary>
     internal async void ObjectInfo_UI()
     {
@@ -164,6 +164,8 @@ public class AppContextMenu : norsavio.Singleton<AppContextMenu>, IPointerDownHa
         if (erp)
         {
             var meshedObj = await erp.GetObjectWithParsedScene(_sceneId);
+            // Cancelled: the collecting window went with the menu.
+            if (!lwgo) return;
             if (meshedObj.Item1)
             {
                 hideCollectingWindow(lwgo);

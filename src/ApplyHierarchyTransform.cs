@@ -58,7 +58,7 @@ public class ApplyHierarchyTransform : MonoBehaviour
 
         Vector3 pos = _g.SlamValues.GetWorldPosition();
         pos = _g.SlamCalibrationPosition.MultiplyPoint3x4(pos);
-        Vector3 smPos = Vector3.Slerp(p.SlamPositionRelative, pos, 0.5f);
+        Vector3 smPos = Vector3.Lerp(p.SlamPositionRelative, pos, 0.5f);
         p.SlamPositionRelative = smPos;
 
         Quaternion rot = _g.SlamValues.GetWorldRotation();

@@ -13,7 +13,7 @@ public class ApplyShaderGraphParams : MonoBehaviour
     float _lastDissolveLevel;
     float _lastMorphMaterial;
     /// <summary>
-    /// Static, so every instance shares the last texture created; each Start replaces it.
+    /// Static, so every instance shares the last texture created; each Start replaces it and destroys the one before.
     /// </summary>
     static CustomRenderTexture _renderTexture;
     VJONode _vjoNode; 
@@ -23,6 +23,7 @@ public class ApplyShaderGraphParams : MonoBehaviour
     {
         _g = GameManager.Instance;
         _s = ShaderGraphFx.Instance;
+        if (_renderTexture != null) Destroy(_renderTexture);
         _renderTexture = VJOHelper.CreateCustomRenderTexture(1280, 720, RenderTextureFormat.ARGB32);
         _vjoNode = VJOEngine.Instance.GetRootNode(VJOEngineHelper.RootNodeName3d);
         if (_vjoNode != null)
@@ -36,6 +37,7 @@ public class ApplyShaderGraphParams : MonoBehaviour
 	{
 		_g = null;
 		_s = null;
+		Destroy(_renderTexture);
 	}
 
 	// Update is called once per frame

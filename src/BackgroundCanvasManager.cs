@@ -30,6 +30,7 @@ public class BackgroundCanvasManager : MonoBehaviour
     {
         _g.Camera3DPropertiesChanged -= onCamera3DPropertiesChanged;
         _g = null;
+        Destroy(_renderTexture);
 
     }
 

@@ -33,7 +33,7 @@ using UnityEngine.UI;
 
     protected virtual void OnDestroy()
     {
-        _btnWithDecor.onClick.RemoveListener(onClicked);
+        if (_btnWithDecor != null) _btnWithDecor.onClick.RemoveListener(onClicked);
         _g = null;
         _s = null;
     }
@@ -72,7 +72,7 @@ using UnityEngine.UI;
 
     void Update()
     {
-        // A material value above zero counts as active.
-        _btnWithDecor.HilightIconAndText(_s.GetMaterialValue(FxId)>0);
+        // A material value above zero counts as active; separators have no button.
+        if (_btnWithDecor != null) _btnWithDecor.HilightIconAndText(_s.GetMaterialValue(FxId)>0);
     }
 }

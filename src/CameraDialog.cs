@@ -114,6 +114,7 @@ public class CameraDialog : SkinWindow
         
         unregisterEvents();
         _g = null;
+        Destroy(_renderTexture);
         _renderTexture = null;
         
         _k.IgnoreKeyboardInput = false;
@@ -170,8 +171,8 @@ public class CameraDialog : SkinWindow
     
 
     /// <summary>
-    /// Neutral values: hue and brightness 0, contrast and saturation 1. UpdateValue may fire
-    /// OnValueChanged, which refreshes the preview.
+    /// Neutral values: hue and brightness 0, contrast and saturation 1. UpdateValue does not fire
+    /// OnValueChanged, so the preview is refreshed here.
     /// </summary>
     public void ResetWebcamValues()
     {
@@ -179,6 +180,7 @@ public class CameraDialog : SkinWindow
         _cameraBrightnessSlider.UpdateValue(0f);
         _cameraContrastSlider.UpdateValue(1f);
         _cameraSaturationSlider.UpdateValue(1f);
+        updateWebcamValues();
     }
 
     public void Cancel()

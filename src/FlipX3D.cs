@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Mirrors this object horizontally by negating its local X scale each time the 3D flip setting
-/// changes.
+/// Mirrors this object horizontally by negating its local X scale while the 3D flip setting is on.
 /// </summary>
 public class FlipX3D : MonoBehaviour
 {
@@ -13,6 +12,7 @@ public class FlipX3D : MonoBehaviour
     {
         _rOut = norsavio.Singleton<RenderingOutParams>.Instance;
         _rOut.FlipX3DChanged += onFlipXChanged;
+        onFlipXChanged(_rOut.FlipX3D);
     }
 
     private void OnDestroy()
@@ -25,9 +25,8 @@ public class FlipX3D : MonoBehaviour
     {
         bool flip = _rOut.FlipX3D;
         Vector3 scale = transform.localScale;
-        // Negation toggles rather than sets, so the on-screen state only matches the flag if every
-        // change event is delivered exactly once.
-        scale.x = -scale.x;
+        // Set from the flag rather than toggled, so the on-screen state always matches it.
+        scale.x = flip ? -Mathf.Abs(scale.x) : Mathf.Abs(scale.x);
         transform.localScale = scale;
 
     }

@@ -63,6 +63,15 @@ public class FlipXControl : UIControlCommands
 
     private void OnEnable()
     {
+        // The flag may have changed while disabled, when no events were registered.
+        _checked = TypeFlipX switch
+        {
+            FlipXType.webcam => _rOut.FlipXWebcam,
+            FlipXType.input => _rOut.FlipXInput,
+            FlipXType.object3d => _rOut.FlipX3D,
+            FlipXType.output => _rOut.FlipXOutput,
+            _ => _rOut.FlipXUI
+        };
         showCheckedState();
     }
 

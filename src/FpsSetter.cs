@@ -35,9 +35,9 @@ public class FpsSetter : MonoBehaviour
                 return;
             
             _fps = fps;
-            Resolution res = Screen.currentResolution;
             // Keeps the current size but always switches to windowed mode.
-            Screen.SetResolution(res.width, res.height, FullScreenMode.Windowed, fps);
+            Screen.SetResolution(Screen.width, Screen.height, FullScreenMode.Windowed, fps);
+            Application.targetFrameRate = fps;
         }
     }
 }

@@ -26,9 +26,9 @@ public class LoadingBlinking : MonoBehaviour
             Color c = _text.color;
             float a = c.a;
                     
-            // Multiplied by skipFrames to make up for the skipped frames, e.g. rate 1 and skip 2
-            // at 0.016 s changes alpha by 0.032 per update.
-            a += (Time.deltaTime / blinkingRate) * _direction * skipFrames;
+            // Multiplied by skipFrames + 1 to make up for the skipped frames, e.g. rate 1 and skip 2
+            // at 0.016 s changes alpha by 0.048 per update.
+            a += (Time.deltaTime / blinkingRate) * _direction * (skipFrames + 1);
             if (a < 0.2f)
             {
                 a = 0.2f;

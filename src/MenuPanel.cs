@@ -65,10 +65,10 @@ public class MenuPanel : MonoBehaviour
             var slider = sliders.SingleOrDefault(i => i.name == sliderParam.Key);
             if (slider != null)
             {
-                // Value is set before min and max, so it is clamped by the prefab's old range.
-                slider.value = sliderParam.Value.CurrentValue;
+                // Min and max go first, so the value is clamped by the new range.
                 slider.minValue = sliderParam.Value.MinValue;
                 slider.maxValue = sliderParam.Value.MaxValue;
+                slider.value = sliderParam.Value.CurrentValue;
             }
             else
             {

@@ -73,6 +73,7 @@ public class NotificationsPanel : MonoBehaviour
         foreach (var b in bubbles.Where(b => b._notification == notification).ToArray())
         {
             Destroy(b.gameObject);
+            bubbles.Remove(b);
         }
     }
 }

@@ -328,6 +328,7 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 		}
 		
 		var p = PresetList[index];
+		var selectedPresetIndex = _selectedPreset?.Index ?? -1;
 
 		// Selecting the next neighbour before the removal keeps something selected; when the last
 		// element is removed, the one before it is selected below.
@@ -345,9 +346,8 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 			OnPresetDeleted?.Invoke(p);
 		}
 		
-		// Removing an item ahead of the selection moves the selection down by one, so the Index is
-		// lowered to match. For example, deleting 1 while 3 is selected gives 2.
-		var selectedPresetIndex = _selectedPreset?.Index ?? -1;
+		// Removing an item ahead of the selection moves the selection down by one, so the Index taken
+		// before the removal is lowered to match. For example, deleting 1 while 3 is selected gives 2.
 		if (selectedPresetIndex > index || ReferenceEquals(_selectedPreset, p))
 		{
 			SetSelectedPresetIndex(selectedPresetIndex - 1, raiseEvents);

@@ -19,6 +19,11 @@ public class PreviewBox : MonoBehaviour
         cam.targetTexture = _renderTexture;
     }
 
+    void OnDestroy()
+    {
+        RenderTexture.ReleaseTemporary(_renderTexture);
+    }
+
     /// <summary>
     /// Needs a ReflectionProbe child with a custom baked texture, found in Start.
     /// </summary>

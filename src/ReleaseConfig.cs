@@ -73,7 +73,10 @@ public class ReleaseConfig : MonoBehaviour
 		}
 
 		if (_fps != 0)
+		{
 			Screen.SetResolution(windowWidth, windowHeight, FullScreenMode.Windowed, _fps);
+			Application.targetFrameRate = _fps;
+		}
 		else
 			Screen.SetResolution(windowWidth, windowHeight, false);
 

@@ -77,7 +77,7 @@ public class SliderWithInput : MonoBehaviour
 
     private void updateInputValue(string value)
     {
-        InputField.text = value;
+        InputField.SetTextWithoutNotify(value);
     }
 
     /// <summary>
@@ -92,7 +92,7 @@ public class SliderWithInput : MonoBehaviour
 
         if (_slider != null)
         {
-            _slider.value = value;
+            _slider.SetValueWithoutNotify(value);
         }
     }
 }

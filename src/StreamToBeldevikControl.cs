@@ -26,6 +26,7 @@ public class StreamToBeldevikControl : UIControlCommands
 
     private void OnEnable()
     {
+        _checked = _g.IsVirtualCameraEnabled;
         showCheckedState();
     }
 

@@ -23,6 +23,12 @@ public class beldevikMenuButtonNotifications : beldevikMenuButton
         Notificationscount.transform.SetAsLastSibling();
     }
 
+    private void OnDestroy()
+    {
+        _notificationCenter.OnNotificationAdded -= OnNotificationAdded;
+        _notificationCenter.OnNotificationRemoved -= OnNotificationRemoved;
+    }
+
     public void SetCount(int count)
     {
         // The badge and label show for any nonzero count, including a negative one.

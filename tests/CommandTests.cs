@@ -36,6 +36,9 @@ namespace Tests
             Frames(1);
             Assert.Equal(sent, VirtualCamera.FrameCount);
             Assert.Equal((-1f, 1f), (object3d.localScale.x, image.uvRect.width));
+            var late = new GameObject("late", typeof(FlipX3D)).transform;
+            Frames(1);
+            Assert.Equal(-1f, late.localScale.x);
             Assert.True(RenderingOutParams.Instance.Camera3D.projectionMatrix.m00 < 0);
             Assert.Equal((false, true, 1), (RenderingOutParams.Instance.FlipXWebcam, RenderingOutParams.Instance.FlipXInput, p.MaterialDissolving));
             Assert.Equal((true, 3, false), (g.VJOUI, g.PropertyPanel, g.BluetoothCalibration));

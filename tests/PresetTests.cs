@@ -79,6 +79,11 @@ namespace Tests
             Assert.Same(P.PresetAt(0), P.SelectedPreset);
             ConsoleInput.Handle("DeletePreset 0");
             ConsoleInput.Handle("InsertPreset 0");
+            // A preset ahead of the selection goes: the selection stays.
+            ConsoleInput.Handle("InsertPreset -1");
+            var selected = P.SelectedPreset;
+            ConsoleInput.Handle("DeletePreset 0");
+            Assert.Same(selected, P.SelectedPreset);
             ConsoleInput.Handle("ResetPresets");
             Assert.Equal((1, 0), (P.NumPresets, P.SelectedPresetIndex));
         }

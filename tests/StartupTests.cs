@@ -52,6 +52,13 @@ namespace Tests
             Assert.Equal((expectedWidth, expectedHeight), (Screen.width, Screen.height));
         }
 
+        [Fact]
+        public void TheConfiguredFpsSetsTheFrameRate()
+        {
+            Config(c => Set(c, "_fps", 30));
+            Assert.Equal(30, Application.targetFrameRate);
+        }
+
         [Theory]
         [InlineData("1.0.0", 1, true, true)]
         [InlineData("1.0.0", 0, true, false)]

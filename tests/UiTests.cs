@@ -98,6 +98,11 @@ namespace Tests
             Assert.True(mirror.GetComponentInChildren<Toggle>().isOn);
             ConsoleInput.Handle("click TitleBar/mirror/toggle");
             Assert.False(RenderingOutParams.Instance.FlipXUI);
+            // A change while the toggle is hidden shows when it comes back.
+            mirror.SetActive(false);
+            ConsoleInput.Handle("FlipXUI 1");
+            mirror.SetActive(true);
+            Assert.True(mirror.GetComponentInChildren<Toggle>().isOn);
 
             ConsoleInput.Handle("click TitleBar/bgsrc/btn right");
             Frames(1);
@@ -220,6 +225,11 @@ namespace Tests
             Frames(2, 8f);
             Assert.False(count.activeSelf);
             Assert.Empty(list.GetComponentsInChildren<NotificationBubble>());
+            // A destroyed bell no longer follows the notifications.
+            UnityEngine.Object.Destroy(bell);
+            Frames(1);
+            NotificationCenter.Instance.AddNewNotification("After the bell went");
+            Assert.False(count.activeSelf);
         }
 
         [Fact]
@@ -235,7 +245,7 @@ namespace Tests
             caption.text = "Resend";
             On(resend);
             var slider = Child(ui, "brightness", false, typeof(SliderWithInput));
-            Child(slider.transform, "slider", true, typeof(Slider));
+            var bar = Child(slider.transform, "slider", true, typeof(Slider)).GetComponent<Slider>();
             Child(slider.transform, "input", true, typeof(TMP_InputField));
             On(slider);
             Child(ui, "close", true, typeof(CloseAppButton));
@@ -255,6 +265,15 @@ namespace Tests
             s.UpdateSliderValueOnInputChange_UI("0.25");
             s.UpdateSliderValueOnInputChange_UI("dim");
             Assert.Equal((0.25f, 0.25f), (s.GetValue(), seen));
+            // Set from code, as the scene wires the slider: no OnValueChanged.
+            bar.onValueChanged.AddListener(s.UpdateInputOnSliderValueChange_UI);
+            s.UpdateValue(0.5f);
+            Assert.Equal((0.5f, 0.25f), (s.GetValue(), seen));
+            // A panel's slider takes its range before its value.
+            var data = new PanelData("levels");
+            data.SliderParams["slider"] = new SliderData { MinValue = 10, MaxValue = 20, CurrentValue = 15 };
+            slider.AddComponent<MenuPanel>().BindData(data);
+            Assert.Equal(15f, bar.value);
 
             resend.GetComponent<InactiveButtonTimer>().StartTimeCounter();
             Frames(1, 5f);

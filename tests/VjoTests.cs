@@ -148,8 +148,10 @@ namespace Tests
 
             go.transform.Find("Brightness/slider").GetComponent<Slider>().value = 0.25f;
             Assert.Equal("0.25", VJOEngine.Instance.WebcamNode.GetParam("_Brightness").GetValueAsString());
+            var preview = go.transform.Find("webcam").GetComponent<RawImage>().texture;
             dialog.Apply();
-            Frames(1);
+            Frames(2);
+            Assert.True(preview == null);
             Assert.Equal("0.25", node("3d/source-switcher/b/webcam").GetParam("_Brightness").GetValueAsString());
         }
 

@@ -23,12 +23,12 @@ namespace norsavio
 
         public static void SetRight(this RectTransform rt, float right)
         {
-            rt.offsetMax = new Vector2(right, rt.offsetMax.y);
+            rt.offsetMax = new Vector2(-right, rt.offsetMax.y);
         }
 
         public static void SetTop(this RectTransform rt, float top)
         {
-            // Offsets are negated so positive values inset from the top or bottom. For example,
+            // Offsets are negated so positive values inset, as in SetRight and SetBottom. For example,
             // SetTop(10) sets offsetMax.y to -10.
             rt.offsetMax = new Vector2(rt.offsetMax.x, -top);
         }

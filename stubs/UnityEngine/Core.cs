@@ -353,6 +353,7 @@ namespace UnityEngine
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".beldevik")).FullName;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version => Environment.GetEnvironmentVariable("STUDIO_VERSION") is string v && v.Length > 0 ? v : "1.0.0";
+        public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit()
         {

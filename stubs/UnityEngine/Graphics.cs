@@ -240,6 +240,10 @@ namespace UnityEngine
         {
             return new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32);
         }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+        }
     }
 
     public class CustomRenderTexture : RenderTexture

@@ -99,33 +99,6 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        // Turns the direction by the angle between the two and moves the length linearly.
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float ma = a.magnitude;
-            float mb = b.magnitude;
-            if (ma < Mathf.VectorEpsilon || mb < Mathf.VectorEpsilon)
-            {
-                return Lerp(a, b, t);
-            }
-            Vector3 da = a / ma;
-            Vector3 db = b / mb;
-            float dot = Mathf.Clamp(Dot(da, db), -1f, 1f);
-            float angle = MathF.Acos(dot);
-            if (angle < 1e-5f)
-            {
-                return Lerp(a, b, t);
-            }
-            Vector3 axis = Cross(da, db);
-            if (axis.sqrMagnitude < 1e-12f)
-            {
-                axis = Cross(da, MathF.Abs(da.x) < 0.9f ? right : up);
-            }
-            Vector3 dir = Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * da;
-            return dir * (ma + (mb - ma) * t);
-        }
-
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);

@@ -87,6 +87,8 @@ namespace TMPro
             }
         }
 
+        public void SetTextWithoutNotify(string input) => _text = input ?? string.Empty;
+
         public void ForceLabelUpdate()
         {
         }

@@ -313,13 +313,16 @@ namespace UnityEngine.UI
             set { setValue(value); }
         }
 
-        private void setValue(float input)
+        public void SetValueWithoutNotify(float input) => setValue(input, false);
+
+        private void setValue(float input, bool sendCallback = true)
         {
             float clamped = input < _minValue ? _minValue : (input > _maxValue ? _maxValue : input);
             if (_value == clamped)
                 return;
             _value = clamped;
-            _onValueChanged.Invoke(_value);
+            if (sendCallback)
+                _onValueChanged.Invoke(_value);
         }
     }
 
