@@ -17,6 +17,7 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
     /// Progress for batch loads from LoadObjects; cleared when the batch ends.
     /// </summary>
     private Dictionary<string, Meltaza.DownloadScene> _manyDownloadProgress = new Dictionary<string, Meltaza.DownloadScene>();
+    private int _runningBatches;
     /// <summary>
     /// Progress for single loads; removed when that load completes.
     /// </summary>
@@ -90,9 +91,10 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
     #region Meltaza Scene Manager interactions
 
     internal void ResetCurrentItemIds(bool triggerEvent = true) {
-        // The event fires whatever triggerEvent says.
         _currentItemIds = new List<string>(GetMeltazaItems().Select(item => item._id));
-        onCurrentItemListUpdated();
+        if (triggerEvent) {
+            onCurrentItemListUpdated();
+        }
     }
 
     internal void SetCurrentItemIds(List<string> ids) {
@@ -148,6 +150,7 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
     internal async void LoadObjects(List<string> meltazaIds) {
         var meshMeltazaManager = _sceneMeltazaManager;
         var loadResults = new Dictionary<string, bool>();
+        _runningBatches++;
         // prepare progress
         foreach (var id in meltazaIds) {
             if (!loadResults.ContainsKey(id))
@@ -177,7 +180,10 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
         }
 
         OnPresetsLoadingDone?.Invoke(loadResults);
-        _manyDownloadProgress.Clear();
+        // A batch started meanwhile still reads its entries: the map is cleared after the last one.
+        if (--_runningBatches == 0) {
+            _manyDownloadProgress.Clear();
+        }
     }
 
     internal async Task<bool> LoadObject(string id) {

@@ -167,7 +167,8 @@ public class MeltazaGallery : UIBehaviour
             Instantiate(thumbnailPrefab, gridLayout.transform).GetComponent<GalleryThumbnail>().index = i;
         }
 
-        updateThumbnails(0);
+        // The new cells start at the rows already scrolled past.
+        OnScrollRectValueChanged_UI(galleryContent.anchoredPosition);
     }
 
     private int calculateGalleryLayout()

@@ -90,12 +90,13 @@ public class RedownloadTrigger : norsavio.Singleton<RedownloadTrigger>
         foreach (var key in elapsed) {
             var attempt = _failedDownload[key];
             // With a limit of 3, an object is retried until its count reaches 3, then dropped.
-            if(attempt.LastResult || attempt.Attempts == _attemptsLimit) {
+            if(attempt.LastResult || attempt.Attempts >= _attemptsLimit) {
                 _failedDownload.Remove(key);
                 continue;
             }
             // Passes false so the retry's own failure does not re-add the entry and reset its
-            // count.
+            // count. The next retry waits a full interval from this start.
+            attempt.LastAttemptTime = Time.realtimeSinceStartup;
             _erp?.GetMeshAndMaterial(attempt.ObjectInfo, attempt.downloadFinished, false);
         }
     }

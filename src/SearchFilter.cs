@@ -90,9 +90,10 @@ public class SearchFilter : MonoBehaviour
         fillCategories();
         makeTagNameDictionary();
 
-        // Setting the text fires the change listener, which runs the first filter once everything
-        // is built.
-        _searchInputField.text = DefaultSearchString;
+        // The first filter runs once everything is built, also when the field already holds the
+        // default text.
+        _searchInputField.SetTextWithoutNotify(DefaultSearchString);
+        doFilter();
     }
 
     internal string GetItemIdByIndex(int index)
@@ -283,7 +284,7 @@ public class SearchFilter : MonoBehaviour
         foreach (var item in sourceItems)
         {
             // Items whose creation date does not parse are dropped even under "All".
-            if (DateTime.TryParse(item.createdAt,out itemCreatedAt))
+            if (DateTime.TryParse(item.createdAt, null, System.Globalization.DateTimeStyles.AdjustToUniversal, out itemCreatedAt))
             {
                 if (itemCreatedAt >= date)
                 {

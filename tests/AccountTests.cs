@@ -201,6 +201,11 @@ namespace Tests
             Assert.Null(Find("RegisterNewUserDialog(Clone)"));
             Click("InformDialog(Clone)/OK", 1);
             Assert.NotNull(Find("RegisterNewUserDialog(Clone)"));
+            // With the server gone the answer has no body: the request's own error is told.
+            Environment.SetEnvironmentVariable("STUDIO_HOST_MAP", "*=http://127.0.0.1:1");
+            Click("RegisterNewUserDialog(Clone)/Register");
+            Until(() => Find("InformDialog(Clone)") != null);
+            Assert.StartsWith("Register request failed. \nCannot connect", Text("InformDialog(Clone)/Message"));
         }
 
         [Fact]

@@ -111,6 +111,15 @@ namespace Tests
         }
 
         [Fact]
+        public void CategoriesAndLicencesFromTheCacheAreNotMarkedUpdated()
+        {
+            StartApp(); // collects and caches them
+            var provider = new HighLevelPublicAPIProvider(new Meltaza.Client("https://api.assetservice.example/api"));
+            Environment.SetEnvironmentVariable("STUDIO_HOST_MAP", "*=http://127.0.0.1:1");
+            Assert.Equal((false, false), (Run(provider.GetCategories()).Updated, Run(provider.GetLicenses()).Updated));
+        }
+
+        [Fact]
         public void LicenceCategoryDateAndTextNarrowTheGalleryWhoseThumbnailsLoad()
         {
             Startup.CreateRootObjects();
@@ -150,6 +159,11 @@ namespace Tests
             search.CategoryDropdown.values = new int[0];
             search.DateDropdown.value = 2;
             Until(() => shown() == "scene-cube,scene-pyramid");
+            // Scrolled down a row, the gallery rebuilt for a narrower view (one column) keeps the scroll.
+            search.DateDropdown.value = 0;
+            gallery.galleryContent.anchoredPosition = new Vector2(0, 100);
+            ((RectTransform)root.transform).sizeDelta = new Vector2(100, 500);
+            Until(() => shown() == "scene-pyramid,scene-floor,");
         }
 
         [Fact]
@@ -168,6 +182,12 @@ namespace Tests
             Assert.Contains(progress, p => p > 0 && p < 1);
             Assert.False(GameManager.Instance.WaitWhileLoading);
             Assert.True(erp.GetObjectByID("scene-floor").HasObjectData);
+            // A second batch, started while the first runs, waits for its object and finishes too.
+            int batches = 0;
+            erp.OnPresetsLoadingDone += results => batches++;
+            erp.LoadObjects(new List<string> { "scene-pyramid" });
+            erp.LoadObjects(new List<string> { "scene-pyramid" });
+            Until(() => batches == 2);
         }
 
         /// <summary>The context menu of a gallery item, wired as the scene's.</summary>

@@ -50,6 +50,7 @@ namespace Meltaza
 
         private void OnDestroy()
         {
+            _isInitialized = false;
             _requestProvider = null;
             _materialHelper = null;
         }

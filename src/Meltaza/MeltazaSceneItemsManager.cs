@@ -139,9 +139,9 @@ namespace Meltaza
             Task<Item[]> getItemsTask = _meltazaManager.QuerySceneItems(filter);
             await getItemsTask;
 
-            // QuerySceneItems returns an empty array rather than null on error, though it returns
-            // null when its provider is not initialised, which the sort below would not accept.
-            var items = getItemsTask.Result;
+            // QuerySceneItems returns an empty array rather than null on error, and null when its
+            // provider is not initialised, which counts as no items.
+            var items = getItemsTask.Result ?? new Item[0];
 
             var getCategoriesTask = _meltazaManager.GetCategories();
             await getCategoriesTask;

@@ -407,7 +407,9 @@ namespace Meltaza.API
 			if(!string.IsNullOrEmpty(cache))
 			{
 				var response = getResponseFromJson<Category[]>(cache);
-				return getStatus(response);
+				var status = getStatus(response);
+				status.Updated = false;
+				return status;
 			}
 			return null;
 		}
@@ -430,7 +432,9 @@ namespace Meltaza.API
 			if(!string.IsNullOrEmpty(cache))
 			{
 				var response = getResponseFromJson<License[]>(cache);
-				return getStatus(response);
+				var status = getStatus(response);
+				status.Updated = false;
+				return status;
 			}
 			return null;
 		}

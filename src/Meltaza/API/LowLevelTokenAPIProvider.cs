@@ -120,10 +120,12 @@ namespace Meltaza.API
 			request.Dispose();
 
 			// On error the server puts its message in the body's error field. The response is
-			// rebuilt so that the message is exposed; this assumes the body is JSON.
+			// rebuilt so that the message is exposed; an empty or non-JSON body keeps the request's error.
 			if(result.IsError) //Fix For Error Response Within Body
 			{
-				result = new RestResponse<Response<string>>(JsonUtility.FromJson<Response<string>>(result.Content).error, result.StatusCode, result.Url, result.Content);
+				string error = null;
+				try { error = JsonUtility.FromJson<Response<string>>(result.Content)?.error; } catch (Exception) { }
+				result = new RestResponse<Response<string>>(error ?? result.ErrorMessage, result.StatusCode, result.Url, result.Content);
 			}
 
 			return result;
@@ -182,8 +184,10 @@ namespace Meltaza.API
 			if (result.IsError) //Fix For Error Response Within Body
 			{
 				// The error body is parsed as Response<string> to read its error field,
-				// independent of the success payload type.
-				return new RestResponse<string>(JsonUtility.FromJson<Response<string>>(result.Content).error, result.StatusCode, result.Url, result.Content);
+				// independent of the success payload type; an empty or non-JSON body keeps the request's error.
+				string error = null;
+				try { error = JsonUtility.FromJson<Response<string>>(result.Content)?.error; } catch (Exception) { }
+				return new RestResponse<string>(error ?? result.ErrorMessage, result.StatusCode, result.Url, result.Content);
 			}
 			// Assumes a successful response carries data with a url. A missing data field would
 			// throw here.
