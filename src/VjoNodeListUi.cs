@@ -28,7 +28,7 @@ public class VjoNodeListUi : MonoBehaviour
             if (_switcherNode == null)
             {
                 _switcherNode = VJOEngineHelper.GetNodeByIdentifier(NodeIdentifier);
-                _switcherNode.ParamValueChanged += onParamValueChanged;
+                if (_switcherNode != null) _switcherNode.ParamValueChanged += onParamValueChanged;
             }
             return _switcherNode;
         }

@@ -47,6 +47,23 @@ namespace Tests
             return go;
         }
 
+        /// <summary>How many exceptions the scripts log while run runs (the frames go on after one, as in Unity).</summary>
+        protected static int Thrown(Action run)
+        {
+            int thrown = 0;
+            Action<string, LogType> log = (m, t) => thrown += t == LogType.Exception ? 1 : 0;
+            Debug.Logged += log;
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Debug.Logged -= log;
+            }
+            return thrown;
+        }
+
         /// <summary>Frames until done (what the server and the thread pool answer comes in between), for at most 20 s.</summary>
         protected static void Until(Func<bool> done, float advanceSeconds = 0f)
         {

@@ -21,13 +21,8 @@ namespace Tests
             button.AddComponent<ButtonShaderGraphFx>().FxId = ShaderGraphFx.MaterialMorphing_ID;
             button.SetActive(true);
             // A separator gets no button and stays quiet each frame.
-            int thrown = 0;
-            System.Action<string, LogType> log = (m, t) => thrown += t == LogType.Exception ? 1 : 0;
-            Debug.Logged += log;
             new GameObject("separator", typeof(RectTransform), typeof(ButtonShaderGraphFx));
-            Frames(1);
-            Debug.Logged -= log;
-            Assert.Equal(0, thrown);
+            Assert.Equal(0, Thrown(() => Frames(1)));
 
             ConsoleInput.Handle("D");
             Frames(2, 0.1f);

@@ -76,6 +76,38 @@ namespace Tests
             Frames(3, 1f);
             Assert.EndsWith("/bleepyblocks", indexId("bg/source-switcher"));
             Assert.Equal(4, ((VJONodeMultiFx)node("bg/fx-switcher-1/fx1")).SelectedEffect);
+
+            // An effect chosen again after an instant switch away fades in.
+            bg.SetParam("fx1", "-5");
+            Frames(1);
+            bg.SetParam("fx1", "4");
+            Frames(3, 1f);
+            Assert.Equal(4, ((VJONodeMultiFx)node("bg/fx-switcher-1/fx1")).SelectedEffect);
+            // A source past the last one shows none.
+            bg.SetParam("source", "99");
+            Assert.Equal(0, Thrown(() => Frames(3, 1f)));
+            Assert.Equal("", indexId("bg/source-switcher"));
+        }
+
+        [Fact]
+        public void WithoutVideosTheVideoSourceShowsNothingAndTheEngineReleasesItsTexturesWhenDestroyed()
+        {
+            var videos = Path.Combine(Application.streamingAssetsPath, "Videos");
+            Directory.Move(videos, videos + ".off");
+            try
+            {
+                start();
+                ConsoleInput.Handle("F8");
+                Assert.Equal(0, Thrown(() => Frames(3, 1f)));
+            }
+            finally
+            {
+                Directory.Move(videos + ".off", videos);
+            }
+            var mixed = node("bg/source-switcher/a").targetTexture;
+            UnityEngine.Object.Destroy(VJOEngine.Instance.gameObject);
+            Frames(2);
+            Assert.True(mixed == null);
         }
 
         [Fact]
@@ -187,7 +219,7 @@ namespace Tests
             Frames(4);
             var frames = Directory.GetFiles(Directory.GetDirectories(Path.Combine(DataPath, "beldevik-videos")).Single())
                 .Select(Path.GetFileName).OrderBy(f => f.Length).ThenBy(f => f).ToArray();
-            Assert.InRange(frames.Length, 3, 4);
+            Assert.Equal(4, frames.Length);
             Assert.Equal(Enumerable.Range(0, frames.Length).Select(i => $"frame_{i}.jpg"), frames);
             ConsoleInput.Handle("R");
             Frames(1);

@@ -150,6 +150,7 @@ namespace VJO
             }
 
             processCreateVideo.WaitForExit();
+            processCreateVideo.Dispose();
             yield return null;
 
             // Deletes one file per frame to spread disk work. Directory.Delete needs the folder to

@@ -170,7 +170,7 @@ namespace VJO
                     m.SetTexture("_Tex0", rt);
                     _renderTexture3DCameraDownscaled.material = m;
                     _renderTexture3DCameraDownscaled.Update();
-                    return null;
+                    return _renderTexture3DCameraDownscaled;
                 }
                 _renderTexture3DCameraDownscaled.Update();
                 return _renderTexture3DCameraDownscaled;

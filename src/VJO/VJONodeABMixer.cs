@@ -64,5 +64,11 @@ namespace VJO {
 
       ((CustomRenderTexture)_outputRenderTexture).Update();
     }
+
+    protected override void onDispose() {
+      Object.Destroy(_mat);
+      Object.Destroy(_textureA);
+      Object.Destroy(_textureB);
+    }
   }
 }

@@ -67,10 +67,11 @@ namespace VJO {
     }
 
     /// <summary>
-    /// Only the filter is disposed here; base cleanup is not called.
+    /// The filter is disposed, then the base cleanup runs.
     /// </summary>
     protected override void onDispose() {
       _segmentationFilter?.Dispose();
+      base.onDispose();
     }
   }
 }

@@ -68,6 +68,8 @@ namespace VJO {
       foreach (var buffer in _buffers) {
         buffer.Dispose();
       }
+      UnityEngine.Object.Destroy(_inputRenderTexture);
+      UnityEngine.Object.Destroy(_mat);
 
       base.onDispose();
     }

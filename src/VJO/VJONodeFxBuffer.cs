@@ -29,13 +29,14 @@ namespace VJO {
     ) {
       // A buffer that reads its own output needs double buffering so it reads last frame's result
       // while writing this one.
+      // Its own output is not an input to update first: it renders once, in Update.
       if (texture == OutputTexture) {
         OutputTexture.doubleBuffered = true;
+      } else {
+        // Inputs are updated in the order added; an input shared by several buffers is updated
+        // once per buffer per frame.
+        _inputTextures.Add(texture);
       }
-
-      // Inputs are updated in the order added; an input shared by several buffers is updated once
-      // per buffer per frame.
-      _inputTextures.Add(texture);
       _mat.SetTexture(name, texture);
     }
 
@@ -58,6 +59,8 @@ namespace VJO {
     }
 
     public void Dispose() {
+      UnityEngine.Object.Destroy(OutputTexture);
+      UnityEngine.Object.Destroy(_mat);
       OutputTexture = null;
       GC.SuppressFinalize(this);
     }

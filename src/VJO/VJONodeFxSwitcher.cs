@@ -59,10 +59,11 @@ namespace VJO {
 
     /// <summary>
     /// A non-instant request is declined while a fade runs or when it equals the last requested
-    /// effect; returning false stops the index change from being reported.
+    /// effect, instant or not; returning false stops the index change from being reported.
     /// </summary>
     protected override bool onSetSelectedIndex(int selectedFx, bool instant) {
       if (instant) {
+        _prevSelectedFx = selectedFx;
         _nodeMultiFx1.Level.Value = 1;
         _nodeMultiFx1.SelectedEffect = selectedFx;
         

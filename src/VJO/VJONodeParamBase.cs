@@ -16,9 +16,11 @@ namespace VJO {
 
     public T Value {
       get => _value;
-      // Setting Value directly does not update _lastValueAsString, so the same text sent again
-      // after a direct set is still ignored.
-      set => _value = value;
+      // Setting Value directly forgets the last text, so the same text sent again applies again.
+      set {
+        _value = value;
+        _lastValueAsString = null;
+      }
     }
 
     /// <summary>

@@ -44,12 +44,12 @@ namespace VJO {
     
     /// <summary>
     /// Mirrors the selected child's Identifier into "index_id", or "" when nothing is selected
-    /// (-1).
+    /// (-1 or out of range).
     /// </summary>
     private void updateIndexIdentifierParam() {
       var node = GetActiveTargetNode;
       var index = getSelectedIndex();
-      if (index == -1) {
+      if (index < 0 || index >= node._nestedNodes.Count) {
         _paramIndexIdentifier.Value = "";
         return;
       }

@@ -25,8 +25,7 @@ namespace VJO
                 _videoControllers.Add(VJOEngine.Instance.CreateVideoController(videoFile));
                 break;
             }
-            // With no video files, _videoController stays null and the overrides below throw on
-            // their first call.
+            // With no video files, _videoController stays null and the overrides below do nothing.
             if (_videoControllers.Count > 0)
             {
                 _videoController = _videoControllers[_videocontrollerIndex];
@@ -35,6 +34,7 @@ namespace VJO
 
         protected override void onTargetTextureChanged()
         {
+            if (_videoController == null) return;
             _videoController.targetTexture = _outputRenderTexture;
         }
 
@@ -43,6 +43,7 @@ namespace VJO
         /// </summary>
         protected override void onStart()
         {
+            if (_videoController == null) return;
             _videoController.targetTexture = _outputRenderTexture;
             _videoController.Play();
         }
@@ -52,6 +53,7 @@ namespace VJO
         /// </summary>
         protected override void onStop()
         {
+            if (_videoController == null) return;
             _videoController.targetTexture = null;
             _videoController.Pause();
         }

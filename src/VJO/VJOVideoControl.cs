@@ -100,6 +100,8 @@ namespace VJO
 
         public void Pause()
         {
+            // A play still waiting for the video to prepare is dropped.
+            StopAllCoroutines();
             StartCoroutine(pauseAndPrepare());
         }
 

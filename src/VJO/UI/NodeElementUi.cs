@@ -16,9 +16,8 @@ namespace VJO.UI
         public event System.Action<string> OnClicked;
         protected virtual void OnDestroy()
         {
-            // Assumes Start has run; if the object is destroyed before Start, _btn is still null
-            // here.
-            _btn.onClick.RemoveListener(onClicked);
+            // Destroyed before Start, the element has no button yet.
+            if (_btn != null) _btn.onClick.RemoveListener(onClicked);
         }
         void Start()
         {
