@@ -168,7 +168,10 @@ namespace Tests
         public void RegisteredAccountIsToldByAnInformDialogAndCanSignIn()
         {
             StartApp();
-            Register("Ann", "ann@example.com", "Longer#2024", "Longer#2024");
+            // Sent first without a user name: typing one clears the error and lets it be sent.
+            Register("", "ann@example.com", "Longer#2024", "Longer#2024");
+            Type("RegisterNewUserDialog(Clone)/UserName", "Ann");
+            Click("RegisterNewUserDialog(Clone)/Register");
             Until(() => Find("InformDialog(Clone)") != null);
             Assert.Equal("Register result: Register request was sent, \nplease check your e-mail for confirmation.",
                 Text("InformDialog(Clone)/Header") + ": " + Text("InformDialog(Clone)/Message"));

@@ -93,6 +93,15 @@ namespace Tests
                 ConsoleInput.Handle("D");
                 Frames(8, 0.1f);
                 Assert.Equal(1f, part.material.GetFloat("_Dissolve"));
+                // Nothing, then another loaded object, before the next frame: the cube goes.
+                PresetManager.Instance.SelectedMeltazaId = "scene-floor";
+                Until(() => shown.transform.localScale == Vector3.zero);
+                PresetManager.Instance.SelectedMeltazaId = "scene-cube";
+                Until(() => shown.transform.localScale == Vector3.one);
+                PresetManager.Instance.SelectedMeltazaId = null;
+                PresetManager.Instance.SelectedMeltazaId = "scene-floor";
+                Frames(8, 0.1f);
+                Assert.Equal(Vector3.zero, shown.transform.localScale);
                 Host.Reset();
             }
         }

@@ -83,12 +83,16 @@ namespace belnevia
             }
             finally
             {
-                _progressBar.SetActive(false);
-                // The confirm button is re-enabled even on failure; clearError also re-enables it
-                // when the code text changes.
-                setRightButtonInteractable(true);
+                // Cancelled meanwhile, the dialog is gone and its outcome was already told.
+                if (this != null)
+                {
+                    _progressBar.SetActive(false);
+                    // The confirm button is re-enabled even on failure; clearError also re-enables it
+                    // when the code text changes.
+                    setRightButtonInteractable(true);
+                }
             }
-            onConfirmed(result);
+            if (this != null) onConfirmed(result);
         }
 
         private void onConfirmed(UserResponse<string> result)

@@ -81,7 +81,7 @@ namespace belnevia
         {
             _downloadingDialog.AbortClicked -= abortDownload;
             // Detached before Abort so completed does not also fire and report a second result.
-            _webRequestAsyncOp.completed -= completed;
+            if (_webRequestAsyncOp != null) _webRequestAsyncOp.completed -= completed;
             if (_webRequest != null)
             {
                 _webRequest.Abort();

@@ -55,8 +55,7 @@ namespace belnevia
             {
                 Debug.LogError(name + " : Not all components are assigned to script!");
             }
-            // The user name field has no clear-error listener, so an error raised for it stays
-            // until another field changes.
+            _userNameInput.onValueChanged.AddListener(clearError);
             _emailInput.onValueChanged.AddListener(clearError);
             _passwordInput.onValueChanged.AddListener(clearError);
             _confirmPasswordInput.onValueChanged.AddListener(clearError);
@@ -177,7 +176,7 @@ namespace belnevia
                 return false;
             }
             
-            if (!Regex.IsMatch(_emailInput.text, @"[\S]+@[\w-]+(.[\w-]+)+"
+            if (!Regex.IsMatch(_emailInput.text, @"^[\S]+@[\w-]+(\.[\w-]+)+$"
                 , RegexOptions.IgnoreCase))
             {
                 showError("E-mail is not valid.");

@@ -124,7 +124,7 @@ namespace belnevia
                 return false;
             }
             
-            if (!Regex.IsMatch(_emailInput.text, @"[\S]+@[\w-]+(.[\w-]+)+"
+            if (!Regex.IsMatch(_emailInput.text, @"^[\S]+@[\w-]+(\.[\w-]+)+$"
                     , RegexOptions.IgnoreCase))
             {
                 showMessage("E-mail is not valid.", true);

@@ -216,11 +216,12 @@ namespace belnevia
             {
                 return;
             }
-            // Measuring stops when Bluetooth drops, yet this frame's sample is still taken below.
+            // Measuring stops when Bluetooth drops, and this frame's sample is not taken.
             if (!gameManager.BleConnected)
             {
                 stopMeasuringCamPoseAvg();
                 gameManager.BluetoothCalibration = false;
+                return;
             }
             // _camRotations is a ring buffer: slot = counter mod length, so after 30 samples it
             // holds the latest 30.

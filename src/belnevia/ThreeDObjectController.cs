@@ -59,7 +59,7 @@ namespace belnevia
                 // The transition runs on the next Update, so several selection changes in one
                 // frame collapse into a single appear/disappear pair.
                 _currentMesh?.Appear();
-                _previousMesh?.Disappear();
+                if (_previousMesh != _currentMesh) _previousMesh?.Disappear();
                 startTransition = false;
             }
         }
@@ -95,7 +95,8 @@ namespace belnevia
             // Reselecting the current mesh is a no-op, so no transition restarts.
             if (_currentMesh != meshVisualizer)
             {
-                _previousMesh = _currentMesh;
+                // While a transition waits, the mesh shown before it is still the one to hide.
+                if (!startTransition) _previousMesh = _currentMesh;
                 _currentMesh = meshVisualizer;
                 startTransition = true;
             }

@@ -42,6 +42,7 @@ namespace belnevia {
           showUpdateDialog();
         }
       }
+      webRequest.Dispose();
     }
 
     private bool isThereNewVersion() {

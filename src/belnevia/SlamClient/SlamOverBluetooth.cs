@@ -122,7 +122,8 @@ namespace belnevia.SlamClient {
       if (!_BLEInitialized) {
         _networkManager.Initialize(OnBLEError, OnInitStatusMessage);
         float startInitTime = Time.realtimeSinceStartup;
-        while (!_BLEInitialized || Time.realtimeSinceStartup - startInitTime < 1.0f) {
+        // Waits up to a second for the adapter to report ready.
+        while (!_BLEInitialized && Time.realtimeSinceStartup - startInitTime < 1.0f) {
           await Task.Yield();
         }
         BluetoothLEHardwareInterface.Log("Initialized ...");
