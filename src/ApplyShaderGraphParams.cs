@@ -23,7 +23,7 @@ public class ApplyShaderGraphParams : MonoBehaviour
     {
         _g = GameManager.Instance;
         _s = ShaderGraphFx.Instance;
-        if (_renderTexture != null) Destroy(_renderTexture);
+        Destroy(_renderTexture);
         _renderTexture = VJOHelper.CreateCustomRenderTexture(1280, 720, RenderTextureFormat.ARGB32);
         _vjoNode = VJOEngine.Instance.GetRootNode(VJOEngineHelper.RootNodeName3d);
         if (_vjoNode != null)

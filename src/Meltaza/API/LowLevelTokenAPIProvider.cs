@@ -123,9 +123,7 @@ namespace Meltaza.API
 			// rebuilt so that the message is exposed; an empty or non-JSON body keeps the request's error.
 			if(result.IsError) //Fix For Error Response Within Body
 			{
-				string error = null;
-				try { error = JsonUtility.FromJson<Response<string>>(result.Content)?.error; } catch (Exception) { }
-				result = new RestResponse<Response<string>>(error ?? result.ErrorMessage, result.StatusCode, result.Url, result.Content);
+				result = new RestResponse<Response<string>>(errorFromBody(result), result.StatusCode, result.Url, result.Content);
 			}
 
 			return result;
@@ -185,9 +183,7 @@ namespace Meltaza.API
 			{
 				// The error body is parsed as Response<string> to read its error field,
 				// independent of the success payload type; an empty or non-JSON body keeps the request's error.
-				string error = null;
-				try { error = JsonUtility.FromJson<Response<string>>(result.Content)?.error; } catch (Exception) { }
-				return new RestResponse<string>(error ?? result.ErrorMessage, result.StatusCode, result.Url, result.Content);
+				return new RestResponse<string>(errorFromBody(result), result.StatusCode, result.Url, result.Content);
 			}
 			// Assumes a successful response carries data with a url. A missing data field would
 			// throw here.
@@ -223,6 +219,16 @@ namespace Meltaza.API
 			var result = request.ParseJson<Response<string>>();
 			request.Dispose();
 			return result;
+		}
+
+		/// <summary>
+		/// The error field of a JSON error body; an empty or non-JSON body gives the request's own error.
+		/// </summary>
+		private static string errorFromBody<T>(IRestResponse<T> result)
+		{
+			string error = null;
+			try { error = JsonUtility.FromJson<Response<string>>(result.Content)?.error; } catch (Exception) { }
+			return error ?? result.ErrorMessage;
 		}
 
 		protected override Request createRequest(string url, Method httpMethod = Method.GET)
