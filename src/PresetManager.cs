@@ -124,12 +124,12 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 					return;
 				}
 			}
-			else if (_k.IsKeyDown(KeyCode.C) && _k.IsCommandlDown)
+			else if (_k.IsKeyDown(KeyCode.C) && _k.IsCommandDown)
 			{
 				GUIUtility.systemCopyBuffer = MeshValleyLink.CreateLink(_erp.GetItemById(SelectedPreset.MeltazaId)._id);
 				return;
 			}
-			else if(_k.IsKeyDown(KeyCode.V) && _k.IsCommandlDown)
+			else if(_k.IsKeyDown(KeyCode.V) && _k.IsCommandDown)
 			{
 				// When the clipboard text does not parse as a link, nothing happens and no toast
 				// is shown.

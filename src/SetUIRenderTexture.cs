@@ -28,7 +28,7 @@ public class SetUIRenderTexture : MonoBehaviour
     {
         // The side camera shows only while C is held without the command modifier; otherwise the
         // normal camera's texture is restored.
-        if(_k.IsKeyHold(KeyCode.C) && !_k.IsCommandlDown )
+        if(_k.IsKeyHold(KeyCode.C) && !_k.IsCommandDown )
         {
             // The side camera is active only while shown, so it does not render when unused.
             SideViewCamera.gameObject.SetActive(true);
