@@ -86,14 +86,14 @@ public class AppContextMenu : norsavio.Singleton<AppContextMenu>, IPointerDownHa
 
     void fitPosition(ContextMenuButton menu)
     {
-        var _rt = menu.GetComponent<RectTransform>();
-        var sizeY = _rt.rect.height;
+        var rt = menu.GetComponent<RectTransform>();
+        var sizeY = rt.rect.height;
         // If the menu would extend below the bottom of the screen, it is moved up by its full
         // height.
-        if (_rt.position.y - sizeY < 0f)
+        if (rt.position.y - sizeY < 0f)
         {
             Vector3 adj = Vector3.up * sizeY;
-            _rt.position += adj;
+            rt.position += adj;
         }
     }
 
@@ -159,16 +159,16 @@ public class AppContextMenu : norsavio.Singleton<AppContextMenu>, IPointerDownHa
     internal async void ObjectInfo_UI()
     {
         hideMenus();
-        var lwgo = showCollectingWindow();
+        var collectingWindow = showCollectingWindow();
         var erp = ExternalResourceProvider.Instance;
         if (erp)
         {
             var meshedObj = await erp.GetObjectWithParsedScene(_sceneId);
             // Cancelled: the collecting window went with the menu.
-            if (!lwgo) return;
+            if (!collectingWindow) return;
             if (meshedObj.Item1)
             {
-                hideCollectingWindow(lwgo);
+                hideCollectingWindow(collectingWindow);
                 showDetailWindow(meshedObj.Item2);
                 return;
             }
@@ -180,15 +180,15 @@ public class AppContextMenu : norsavio.Singleton<AppContextMenu>, IPointerDownHa
 
     GameObject showCollectingWindow()
     {
-        var waitboard = PrefabHelper.InstantiatePrefab(Resources.Load<GameObject>("Prefabs/WaitDialog"), transform, false);
-        var loadingWindow = waitboard.GetComponent<WaitingDialog>();
+        var waitDialog = PrefabHelper.InstantiatePrefab(Resources.Load<GameObject>("Prefabs/WaitDialog"), transform, false);
+        var loadingWindow = waitDialog.GetComponent<WaitingDialog>();
         if (loadingWindow != null)
         {
             loadingWindow.SetMessage("Collecting ...");
             loadingWindow.SetCancelCallback(hide);
         }
-        setAsModal(waitboard);
-        return waitboard;
+        setAsModal(waitDialog);
+        return waitDialog;
     }
 
     void hideCollectingWindow(GameObject loadingWindow)

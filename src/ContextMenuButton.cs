@@ -16,14 +16,14 @@ public class ContextMenuButton : MonoBehaviour
     {
         if (!_menuItems.ContainsKey(itemName))
         {
-            ContextMenuItem _newItem = Instantiate(ItemSample, transform, false);
-            _newItem.gameObject.SetActive(true);
-            _newItem.ItemName = itemName;
-            _newItem.OnClick.AddListener(() =>
+            ContextMenuItem newItem = Instantiate(ItemSample, transform, false);
+            newItem.gameObject.SetActive(true);
+            newItem.ItemName = itemName;
+            newItem.OnClick.AddListener(() =>
             {
                 action?.Invoke();
             });
-            _menuItems.Add(itemName, _newItem);
+            _menuItems.Add(itemName, newItem);
         }
     }
 

@@ -92,7 +92,7 @@ public class EnvironmentPanel : MenuPanel
     {
         // The same handler is passed for both callbacks, so the tint and the button follow every
         // change in the picker.
-        ColorPicker.Create(_lightingManager.BloomTintColor, "Select Tint Color", ONColorChanged, ONColorChanged, false);
+        ColorPicker.Create(_lightingManager.BloomTintColor, "Select Tint Color", onColorChanged, onColorChanged, false);
     }
 
     public void RestoreValues_UI()
@@ -106,7 +106,7 @@ public class EnvironmentPanel : MenuPanel
         Singleton<NotificationCenter>.Instance.AddNewNotification("Save settings", NotficationPriority.NORMAL);
     }
 
-    void ONColorChanged(Color c)
+    void onColorChanged(Color c)
     {
         _colorTintButton.color = c;
         _lightingManager.BloomTintColor = c;

@@ -25,34 +25,34 @@ public class FlipXControl : UIControlCommands
     private void Awake()
     {
         _rOut = Singleton<RenderingOutParams>.Instance;
-        SkinToggle togg = GetComponent<SkinToggle>();
+        SkinToggle toggle = GetComponent<SkinToggle>();
         // TypeFlipX must be set before Awake, because it picks the flag, label and command only
         // once.
         switch (TypeFlipX)
         {
             case FlipXType.webcam:
                 _checked = _rOut.FlipXWebcam;
-                togg.SetLabelText("Mirror webcam");
+                toggle.SetLabelText("Mirror webcam");
                 Command = Commands.FlipXWebcam;
                 break;
             case FlipXType.input:
                 _checked = _rOut.FlipXInput;
-                togg.SetLabelText("Mirror inputs");
+                toggle.SetLabelText("Mirror inputs");
                 Command = Commands.FlipXInput;
                 break;
             case FlipXType.object3d:
                 _checked = _rOut.FlipX3D;
-                togg.SetLabelText("Mirror 3D scene");
+                toggle.SetLabelText("Mirror 3D scene");
                 Command = Commands.FlipX3D;
                 break;
             case FlipXType.output:
                 _checked = _rOut.FlipXOutput;
-                togg.SetLabelText("Mirror output");
+                toggle.SetLabelText("Mirror output");
                 Command = Commands.FlipXOutput;
                 break;
             case FlipXType.ui:
                 _checked = _rOut.FlipXUI;
-                togg.SetLabelText("Mirror UI");
+                toggle.SetLabelText("Mirror UI");
                 Command = Commands.FlipXUI;
                 break;
         }

@@ -19,13 +19,13 @@ public abstract class MenuButton : MonoBehaviour, IPointerEnterHandler, IPointer
     private ISubmenu owner;
     private SubmenuData _data;
     private RectTransform rt;
-    private Canvas c;
+    private Canvas canvas;
 
     private void Start()
     {
         rt = GetComponent<RectTransform>();
         // Takes the first Canvas found; submenus and panels are parented to it.
-        c = FindObjectOfType<Canvas>();
+        canvas = FindObjectOfType<Canvas>();
     }
 
     public void OnPointerEnter(PointerEventData eventData)
@@ -77,10 +77,10 @@ public abstract class MenuButton : MonoBehaviour, IPointerEnterHandler, IPointer
             // state.
             if (!menus.ContainsKey(_data.name))
             {
-                var w = Instantiate(submenuPrefab, pos, transform.rotation, c.transform);
-                w.name = _data.name;
-                w.SetSubmenuButtons(_data);
-                menus.Add(_data.name, w);
+                var submenu = Instantiate(submenuPrefab, pos, transform.rotation, canvas.transform);
+                submenu.name = _data.name;
+                submenu.SetSubmenuButtons(_data);
+                menus.Add(_data.name, submenu);
             }
             else 
             {
@@ -100,9 +100,9 @@ public abstract class MenuButton : MonoBehaviour, IPointerEnterHandler, IPointer
                 Debug.Log($"We have a panel here: {pd.panelName}");
                 // The prefab must live at Resources/Panels/<panelName> and carry a MenuPanel
                 // component.
-                var pa = Instantiate(Resources.Load<MenuPanel>($"Panels/{pd.panelName}"), pos, Quaternion.identity, c.transform);
-                pa.BindData(pd);
-                panels.Add(pd.panelName, pa);
+                var panel = Instantiate(Resources.Load<MenuPanel>($"Panels/{pd.panelName}"), pos, Quaternion.identity, canvas.transform);
+                panel.BindData(pd);
+                panels.Add(pd.panelName, panel);
             }
 
             else
