@@ -84,11 +84,11 @@ public class AuthPurchaseTest : MonoBehaviour
 			_purchases = await _mvs.GetPurchases();
 			// Dropdown entries are built in the same order as _purchases, so a dropdown index is a
 			// list index.
-			populatePerchasables();
+			populatePurchasables();
 		}
 	}
 
-	private void populatePerchasables()
+	private void populatePurchasables()
 	{
 		_purchasablesDropdown.ClearOptions();
 		var options = new List<TMP_Dropdown.OptionData>();

@@ -5,7 +5,7 @@ public class CaptureMouseMovements : MonoBehaviour
 {
     public Transform Camera;
     private Camera _cam;
-    private Vector3 _rightClickMouseDownPos;
+    private Vector3 _rightClickOffset;
     private float _rightClickZ;
     private float _rotationSpeed = 200;
     private float _scrollSpeed = 0.2f;
@@ -54,12 +54,12 @@ public class CaptureMouseMovements : MonoBehaviour
         {
             var pos = preset.CustomPositionAbsolute;
             _rightClickZ = _cam.WorldToScreenPoint(pos).z;
-            _rightClickMouseDownPos = pos - getMouseWorldPos();
+            _rightClickOffset = pos - getMouseWorldPos();
         }
 
         // Runs every frame of the drag, including the first, where the offset just stored makes
         // this a no-op.
-        preset.CustomPositionAbsolute = getMouseWorldPos() + _rightClickMouseDownPos;
+        preset.CustomPositionAbsolute = getMouseWorldPos() + _rightClickOffset;
     }
 
     /// <summary>
@@ -147,7 +147,7 @@ public class CaptureMouseMovements : MonoBehaviour
             _g.BeldevikMouseRightButtonDown = false;
         }
 
-        var scrollDelta = GETScrollWheel();
+        var scrollDelta = getScrollWheel();
 
         if (scrollDelta != 0.0f)
         {
@@ -191,7 +191,7 @@ public class CaptureMouseMovements : MonoBehaviour
     /// <summary>
     /// Returns whichever scroll axis moved more, so horizontal scrolling also zooms.
     /// </summary>
-    private static float GETScrollWheel()
+    private static float getScrollWheel()
     {
         var scrollData = Input.mouseScrollDelta;
         return Mathf.Abs(scrollData.x) > Mathf.Abs(scrollData.y) ? scrollData.x : scrollData.y;

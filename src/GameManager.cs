@@ -260,18 +260,18 @@ public class GameManager : Singleton<GameManager>
     }
 
     internal event System.Action<bool> VJOUIChanged;
-    private bool _vJoUI;
+    private bool _vjoUI;
     internal bool VJOUI
     {
         get
         {
-            return _vJoUI;
+            return _vjoUI;
         }
         set
         {
-            if (_vJoUI != value)
+            if (_vjoUI != value)
             {
-                _vJoUI = value;
+                _vjoUI = value;
                 VJOUIChanged?.Invoke(value);
             }
         }

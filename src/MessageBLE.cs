@@ -36,7 +36,7 @@ public static class MessageBLE
             // The clock starts with the first message, so that message is stamped near zero.
             if (m_StopWatch == null)
                 m_StopWatch = Stopwatch.StartNew();
-            m_Messages.Enqueue(new KeyValuePair<float, string>(GetTimestampNS(), message));
+            m_Messages.Enqueue(new KeyValuePair<float, string>(GetTimestampSeconds(), message));
             HasValue = true;
         }
     }
@@ -46,7 +46,7 @@ public static class MessageBLE
 
     private static Stopwatch m_StopWatch;
 
-    private static float GetTimestampNS()
+    private static float GetTimestampSeconds()
     {
         // Ticks over ticks per second gives seconds, e.g. 30,000,000 / 10,000,000 = 3.0.
         return (float)m_StopWatch.ElapsedTicks / Stopwatch.Frequency;
