@@ -37,8 +37,7 @@ public class ApplyHierarchyTransform : MonoBehaviour
         ApplySlamPositionAndRotation.localRotation = p.SlamRotationRelative;
 
         {
-            SerializableQuaternion sq = p.CustomRotation;
-            ApplyCustomRotation.localRotation = sq;
+            ApplyCustomRotation.localRotation = p.CustomRotation;
             SerializableVector2 customRotationSpeed = p.ContinuousRotation;
             // Spin speeds are degrees per second around world axes; the accumulated result is
             // stored back so it persists in the preset.
@@ -58,8 +57,7 @@ public class ApplyHierarchyTransform : MonoBehaviour
 
         Vector3 pos = _g.SlamValues.GetWorldPosition();
         pos = _g.SlamCalibrationPosition.MultiplyPoint3x4(pos);
-        Vector3 smPos = Vector3.Lerp(p.SlamPositionRelative, pos, 0.5f);
-        p.SlamPositionRelative = smPos;
+        p.SlamPositionRelative = Vector3.Lerp(p.SlamPositionRelative, pos, 0.5f);
 
         Quaternion rot = _g.SlamValues.GetWorldRotation();
         rot = _g.SlamCalibrationRotation * rot;
@@ -70,7 +68,6 @@ public class ApplyHierarchyTransform : MonoBehaviour
         slamEuler = new Vector3(-slamEuler.x, -slamEuler.y, slamEuler.z);
         rot = Quaternion.Euler(slamEuler);
 
-        Quaternion smWebRtRot = Quaternion.Slerp(p.SlamRotationRelative, rot, 0.5f);
-        p.SlamRotationRelative = smWebRtRot;
+        p.SlamRotationRelative = Quaternion.Slerp(p.SlamRotationRelative, rot, 0.5f);
     }
 }
