@@ -24,7 +24,7 @@ public class ApplyShaderGraphParams : MonoBehaviour
         _g = GameManager.Instance;
         _s = ShaderGraphFx.Instance;
         Destroy(_renderTexture);
-        _renderTexture = VJOHelper.CreateCustomRenderTexture(1280, 720, RenderTextureFormat.ARGB32);
+        _renderTexture = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY, RenderTextureFormat.ARGB32);
         _vjoNode = VJOEngine.Instance.GetRootNode(VJOEngineHelper.RootNodeName3d);
         if (_vjoNode != null)
         {

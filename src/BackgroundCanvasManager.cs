@@ -16,7 +16,7 @@ public class BackgroundCanvasManager : MonoBehaviour
         onCamera3DPropertiesChanged(GetComponentInParent<Camera>());
         _g.Camera3DPropertiesChanged += onCamera3DPropertiesChanged;
 
-        _renderTexture = VJOHelper.CreateCustomRenderTexture(1280, 720, RenderTextureFormat.ARGB32);
+        _renderTexture = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY, RenderTextureFormat.ARGB32);
         _vjoNode = norsavio.Singleton<VJOEngine>.Instance.GetRootNode(VJOEngineHelper.RootNodeNameBg);
         // Without a background root node the texture is still bound but nothing renders into it.
         if (_vjoNode != null)

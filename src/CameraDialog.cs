@@ -64,7 +64,7 @@ public class CameraDialog : SkinWindow
         
         // The preview renders into its own 1280x720 texture, which becomes the webcam node's
         // target below.
-        _renderTexture = VJOHelper.CreateCustomRenderTexture(1280, 720, RenderTextureFormat.ARGB32);
+        _renderTexture = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY, RenderTextureFormat.ARGB32);
         _webCamImage.texture = _renderTexture;
         _outImage.texture = Singleton<VJOEngine>.Instance.LiveThumb;
         

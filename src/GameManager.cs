@@ -508,7 +508,7 @@ public class GameManager : Singleton<GameManager>
                 _brightness = value;
                 // Values are sent with invariant culture so decimal separators stay '.' regardless
                 // of locale.
-                _vje.SetParam("webcam", VJONodeWebcam.ParamNameBrightness, _brightness.ToString(CultureInfo.InvariantCulture));
+                _vje.SetParam(VJONodeWebcam.IDENTIFIER, VJONodeWebcam.ParamNameBrightness, _brightness.ToString(CultureInfo.InvariantCulture));
                 OnBrightnessChanged?.Invoke(_brightness);
             }
         }
@@ -527,7 +527,7 @@ public class GameManager : Singleton<GameManager>
             if (_contrast != value)
             {
                 _contrast = value;
-                _vje.SetParam("webcam", VJONodeWebcam.ParamNameContrast, _contrast.ToString(CultureInfo.InvariantCulture));
+                _vje.SetParam(VJONodeWebcam.IDENTIFIER, VJONodeWebcam.ParamNameContrast, _contrast.ToString(CultureInfo.InvariantCulture));
                 OnContrastChanged?.Invoke(_contrast);
             }
         }
@@ -546,7 +546,7 @@ public class GameManager : Singleton<GameManager>
             if (_saturation != value)
             {
                 _saturation = value;
-                _vje.SetParam("webcam", VJONodeWebcam.ParamNameSaturation, _saturation.ToString(CultureInfo.InvariantCulture));
+                _vje.SetParam(VJONodeWebcam.IDENTIFIER, VJONodeWebcam.ParamNameSaturation, _saturation.ToString(CultureInfo.InvariantCulture));
                 OnSaturationChanged?.Invoke(_saturation);
             }
         }
@@ -565,7 +565,7 @@ public class GameManager : Singleton<GameManager>
             if (_hue != value)
             {
                 _hue = value;
-                _vje.SetParam("webcam", VJONodeWebcam.ParamNameHue, _hue.ToString(CultureInfo.InvariantCulture));
+                _vje.SetParam(VJONodeWebcam.IDENTIFIER, VJONodeWebcam.ParamNameHue, _hue.ToString(CultureInfo.InvariantCulture));
                 OnHueChanged?.Invoke(_hue);
             }
         }
