@@ -92,8 +92,7 @@ public class AppContextMenu : norsavio.Singleton<AppContextMenu>, IPointerDownHa
         // height.
         if (rt.position.y - sizeY < 0f)
         {
-            Vector3 adj = Vector3.up * sizeY;
-            rt.position += adj;
+            rt.position += Vector3.up * sizeY;
         }
     }
 

@@ -51,8 +51,8 @@ public class MainMenu : MonoBehaviour, ISubmenu
     /// </summary>
     public void SaveMenu(MenuData menuSnapshot, string fileName)
     {
-        string tab = JsonConvert.SerializeObject(menuSnapshot, Formatting.Indented);
-        File.WriteAllText(fileName, tab);
+        string json = JsonConvert.SerializeObject(menuSnapshot, Formatting.Indented);
+        File.WriteAllText(fileName, json);
         Debug.Log($"{fileName} created");
     }
 

@@ -43,8 +43,7 @@ namespace norsavio
         /// </summary>
         public static void ReverseRect(RectTransform rt)
         {
-            Vector2 mx = rt.offsetMax;
-            rt.offsetMax = - mx;
+            rt.offsetMax = -rt.offsetMax;
         }
     }
 }
