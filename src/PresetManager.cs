@@ -207,7 +207,7 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 			return;
 		}
 		
-		p.MaterialMorphing = (int)materialMorphing;
+		p.MaterialMorphing = materialMorphing;
 	}
 	
 	private void onMaterialDissolvingChanged(int dissolveEndLevel)
@@ -219,7 +219,7 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 			return;
 		}
 
-		p.MaterialDissolving = (int)dissolveEndLevel;
+		p.MaterialDissolving = dissolveEndLevel;
 	}
 
 	#endregion
@@ -525,13 +525,13 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 				OnSelectedPresetChanged?.Invoke(newPreset);
 			}
 
-			var oldNkId = oldPreset?.MeltazaId;
-			var newNkId = newPreset?.MeltazaId;
-			if (newNkId != oldNkId)
+			var oldMeltazaId = oldPreset?.MeltazaId;
+			var newMeltazaId = newPreset?.MeltazaId;
+			if (newMeltazaId != oldMeltazaId)
 			{
 				if (raiseEvents)
 				{
-					OnSelectedMeltazaIdChanged?.Invoke(newNkId);
+					OnSelectedMeltazaIdChanged?.Invoke(newMeltazaId);
 				}
 			}
 		}
@@ -557,14 +557,14 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 			{
 				_lastGetLiveFrame = frame;
 
-				var start = SelectedPreset;
-				var from = _transitionStartPreset ?? start;
+				var target = SelectedPreset;
+				var from = _transitionStartPreset ?? target;
 				var elapsedSecs = Time.timeSinceLevelLoad - _lastSelectionChangeTime;
 
 				var frac = elapsedSecs / GameManager.TransitionLengthInSeconds;
 				if(frac >= 1f) 
 				{
-					_live = start;
+					_live = target;
 				} 
 				else if(frac < 0.000001f)
 				{
@@ -572,7 +572,7 @@ public class PresetManager : norsavio.Singleton<PresetManager>
 				}
 				else
 				{
-					_live = Preset.Lerp3DValues(from, start, frac);
+					_live = Preset.Lerp3DValues(from, target, frac);
 				}
 			}
 
