@@ -223,8 +223,7 @@ public class Preset : ICloneable
     #region serializing
 
     /// <summary>
-    /// Encodes the button's live texture as JPG despite the pngBytes name, and keeps it as Base64
-    /// text for JSON.
+    /// Encodes the button's live texture as JPG and keeps it as Base64 text for JSON.
     /// </summary>
     public void CreateBase64Thumbnail()
     {
@@ -234,10 +233,10 @@ public class Preset : ICloneable
 
             if (texture != null)
             {
-                byte[] pngBytes = texture.EncodeToJPG();
-                if (pngBytes != null)
+                byte[] jpgBytes = texture.EncodeToJPG();
+                if (jpgBytes != null)
                 {
-                    Base64Thumb = Convert.ToBase64String(pngBytes);
+                    Base64Thumb = Convert.ToBase64String(jpgBytes);
                     return;
                 }
             }
@@ -256,11 +255,11 @@ public class Preset : ICloneable
         {
             if (!string.IsNullOrEmpty(Base64Thumb))
             {
-                byte[] pngBytes = Convert.FromBase64String(Base64Thumb);
-                if (pngBytes != null)
+                byte[] imageBytes = Convert.FromBase64String(Base64Thumb);
+                if (imageBytes != null)
                 {
                     Texture2D texture = new Texture2D(2, 2);
-                    texture.LoadImage(pngBytes);
+                    texture.LoadImage(imageBytes);
                     if (texture != null)
                     {
                         _uiPresetButton.SetLiveTexture(texture);
