@@ -38,7 +38,7 @@ class SerializableMesh {
 		// Colors take one byte per channel, 4 per vertex, and are written straight to bytes
 		// without a float stage.
 		bColors = hasColors ? new byte[vCount * 4] : null;
-		int normalIdx = 0, vloc = 0, nloc = 0, cloc = 0;
+		int normalIdx = 0, vloc = 0, cloc = 0;
 		for (int i = 0; i < vCount; ++i)
 		{
 			vloc = i * 3;
@@ -155,9 +155,9 @@ class SerializableMesh {
 
             if (hasColors) {
                 // Bytes are read in the same r, g, b, a order the constructor wrote them.
-                byte a = bColors[cCounter++], b = bColors[cCounter++], c = bColors[cCounter++], d = bColors[cCounter++];
+                byte r = bColors[cCounter++], g = bColors[cCounter++], b = bColors[cCounter++], a = bColors[cCounter++];
 
-                colors[i] = new Color32(a, b, c, d);
+                colors[i] = new Color32(r, g, b, a);
             }
         }
 
