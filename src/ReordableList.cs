@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class ReordableList : MonoBehaviour
 {
-    private List<DraggableElement> _elemements;
+    private List<DraggableElement> _elements;
     private RectTransform _rectTransform;
     [field: SerializeField] public float YDragConstraint { get; private set; }
 
@@ -27,8 +27,8 @@ public class ReordableList : MonoBehaviour
 
     protected void UpdateContentSize()
     {
-        _elemements = GetComponentsInChildren<DraggableElement>().ToList();
-        Debug.Log($"Draggable elements in list: {_elemements.Count}");
+        _elements = GetComponentsInChildren<DraggableElement>().ToList();
+        Debug.Log($"Draggable elements in list: {_elements.Count}");
 
         float totalHeight = 0;
         foreach (Transform child in transform)
@@ -61,7 +61,7 @@ public class ReordableList : MonoBehaviour
         _separator.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 20);
         // Sorted by Y from top to bottom; the loop keeps the last element above the dragged one,
         // so the separator goes just below it.
-        _other = _elemements.Where(e => e != currentDraggedElement).OrderBy(e => e.Y).Reverse().ToList();
+        _other = _elements.Where(e => e != currentDraggedElement).OrderBy(e => e.Y).Reverse().ToList();
         // Stays 0 when nothing is above the dragged element, putting the separator first.
         int upperEmptyIndex = 0;
 
