@@ -96,11 +96,11 @@ public class StreamToBeldevikControl : UIControlCommands
     /// The parameter carries the virtual camera enabled state; the UI is refreshed only when it
     /// differs from what is shown.
     /// </summary>
-    private void onVirtualCameraEnabledChanged(bool flipX)
+    private void onVirtualCameraEnabledChanged(bool isEnabled)
     {
-       if(_checked != flipX)
+       if(_checked != isEnabled)
         {
-            _checked = flipX;
+            _checked = isEnabled;
             showCheckedState();
         }
     }
