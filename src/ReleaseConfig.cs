@@ -85,12 +85,12 @@ public class ReleaseConfig : MonoBehaviour
 		var showStartupDialogBecauseOfNewVersion = false;
 		// The dialog is forced once per new version even if the user turned it off; the stored
 		// version is updated at once, so it appears only on the first run of that version.
-		var current_version_of_last_startup = GameManager.Version.ToString();
-		var version_of_last_startup = PlayerPrefs.GetString("version_of_last_startup", "");
-		if (current_version_of_last_startup != version_of_last_startup)
+		var currentVersion = GameManager.Version.ToString();
+		var versionOfLastStartup = PlayerPrefs.GetString(PlayerPrefsSettings.VERSION_OF_LAST_STARTUP, "");
+		if (currentVersion != versionOfLastStartup)
 		{
 			showStartupDialogBecauseOfNewVersion = true;
-			PlayerPrefs.SetString("version_of_last_startup", current_version_of_last_startup);
+			PlayerPrefs.SetString(PlayerPrefsSettings.VERSION_OF_LAST_STARTUP, currentVersion);
 		}
 
 		var showStartupDialog = true;
@@ -98,7 +98,7 @@ public class ReleaseConfig : MonoBehaviour
 		{
 			showStartupDialog = false;
 		}
-		else if (PlayerPrefs.GetInt("show_startup_dialog", 1) == 0)
+		else if (PlayerPrefs.GetInt(PlayerPrefsSettings.SHOW_STARTUP_DIALOG, 1) == 0)
 		{
 			showStartupDialog = showStartupDialogBecauseOfNewVersion;
 		}
