@@ -55,9 +55,9 @@ public class NotificationCenter : norsavio.Singleton<NotificationCenter>
 
     public void AddNewNotification(string newMessage, NotficationPriority priority = NotficationPriority.NORMAL)
     {
-        Notification _newNotif = new Notification(newMessage, priority);
-        _notifications.Add(_newNotif);
-        OnNotificationAdded?.Invoke(_newNotif);
+        Notification notification = new Notification(newMessage, priority);
+        _notifications.Add(notification);
+        OnNotificationAdded?.Invoke(notification);
     }
 
     /// <summary>

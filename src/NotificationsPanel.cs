@@ -22,7 +22,6 @@ public class NotificationsPanel : MonoBehaviour
 
         _notificationCenter.OnNotificationAdded += OnNotificationAdded;
         _notificationCenter.OnNotificationRemoved += OnNotificationRemoved;
-        _notificationCenter.GetAllNotifications();
 
         foreach (var notification in _notificationCenter.GetAllNotifications())
         {
