@@ -21,8 +21,7 @@ public class PropertyPanels : MonoBehaviour
         _g = Singleton<GameManager>.Instance;
         // Applies the current panel before subscribing, so the panels are correct before the first
         // change event arrives.
-        int pp = _g.PropertyPanel;
-        onPropertyPanelChanged(pp);
+        onPropertyPanelChanged(_g.PropertyPanel);
 
         _g.PropertyPanelChanged += onPropertyPanelChanged;
     }

@@ -26,9 +26,9 @@ public class TestFont : MonoBehaviour
     {
         string[] paths = Font.GetPathsToOSFonts();
         int fontIdx = 0;
-        TMP_FontAsset fa = TMP_FontAsset.CreateFontAsset(new Font(paths[fontIdx]));
+        TMP_FontAsset fontAsset = TMP_FontAsset.CreateFontAsset(new Font(paths[fontIdx]));
 
-        Text.font = fa;
+        Text.font = fontAsset;
 
     }
 }
