@@ -75,7 +75,7 @@ public class StreamToBeldevikControl : UIControlCommands
         }
             
     }
-    private void toggleValueChanged(Toggle change)
+    private void toggleValueChanged(Toggle toggle)
     {
         ExecuteCommand();
     }
