@@ -34,12 +34,12 @@ namespace Meltaza
         {
             // The client is built in Awake so that other components can query in their own Start;
             // the material helper is only ready after Start.
-            var cacheProvider = new Client("https://api.assetservice.example/api")
+            var client = new Client("https://api.assetservice.example/api")
             {
                 ClientId = CLIENT_ID
             };
 
-            _requestProvider = new HighLevelPublicAPIProvider(cacheProvider);
+            _requestProvider = new HighLevelPublicAPIProvider(client);
             _isInitialized = true;
         }
 
@@ -285,16 +285,16 @@ namespace Meltaza
 
             // Diffuse colour channels arrive as 0-255 values and are scaled to 0-1, e.g. r = 128
             // gives about 0.502.
-            var texManager = new MeltazaTextureManager(_requestProvider, false);
+            var texManager = new MeltazaTextureManager(_requestProvider, CACHE_RAW_TEXTURE);
             var textureTask = texManager.LoadMaterialTextures(materialItem);
             await textureTask;
 
             Debug.Log($"Textures loaded, baking ... ({Time.realtimeSinceStartup})");
 
             var texs = textureTask.Result;
-            var nekuColor = materialItem.attributes.DiffuseColor;
-            var color = new Color(nekuColor.r / 255.0f, nekuColor.g / 255.0f, nekuColor.b / 255.0f,
-                nekuColor.a / 255.0f);
+            var diffuseColor = materialItem.attributes.DiffuseColor;
+            var color = new Color(diffuseColor.r / 255.0f, diffuseColor.g / 255.0f, diffuseColor.b / 255.0f,
+                diffuseColor.a / 255.0f);
 
             var matHelper = _materialHelper;
 
