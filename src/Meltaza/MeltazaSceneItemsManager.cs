@@ -96,7 +96,7 @@ namespace Meltaza
 
         private void loadMeshVisualizerPrefab()
         {
-            //find - Make the Preloaded Visualizer to child of 3D because it needs to be separate from metadata
+            // Make the Preloaded Visualizer to child of 3D because it needs to be separate from metadata
             GameObject threeD = GameObject.Find(THREE_D_ROOT_OBJECT);
             Transform root = threeD != null ? threeD.transform : null;
 
@@ -486,20 +486,20 @@ namespace Meltaza
 
         private async Task<bool> getThumbnailAsync(string id)
         {
-            MeltazaManager nukManager = _meltazaManager;
-            Dictionary<string, MeshedObjectInfo> nukItems = _downloadedMeltazaItemInfos;
+            MeltazaManager meltazaManager = _meltazaManager;
+            Dictionary<string, MeshedObjectInfo> itemInfos = _downloadedMeltazaItemInfos;
 
-            if (nukManager == null || nukItems == null)
+            if (meltazaManager == null || itemInfos == null)
             {
                 return false;
             }
 
-            bool ready = nukItems.TryGetValue(id, out var objInfo);
+            bool ready = itemInfos.TryGetValue(id, out var objInfo);
             // The thumbnail is fetched only once per item; a failed fetch leaves it null so a
             // later call retries.
             if (ready && objInfo.Thumbnail == null)
             {
-                var thumbTask = nukManager.GetItemThumbnail(id, 128);
+                var thumbTask = meltazaManager.GetItemThumbnail(id, 128);
                 await thumbTask;
 
                 var texture = thumbTask.Result;
