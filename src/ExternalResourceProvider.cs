@@ -148,7 +148,7 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
     }
 
     internal async void LoadObjects(List<string> meltazaIds) {
-        var meshMeltazaManager = _sceneMeltazaManager;
+        var snm = _sceneMeltazaManager;
         var loadResults = new Dictionary<string, bool>();
         _runningBatches++;
         // prepare progress
@@ -159,13 +159,13 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
             }
             // Every id gets a downloader first so total progress counts the whole batch from the
             // start.
-            _manyDownloadProgress[id] = meshMeltazaManager.CreateSceneDownloader();
+            _manyDownloadProgress[id] = snm.CreateSceneDownloader();
         }
 
         // recreate list of Ids, because at thes moment can happen adding
         var sceneItemIds = new List<string>(loadResults.Keys);
         foreach (var id in sceneItemIds) {
-            await meshMeltazaManager.LoadThumbnailAsync(id);
+            await snm.LoadThumbnailAsync(id);
             // A single load of the same id already running is reused so its progress counts in the
             // batch.
             if (_singlesDownloadProgress.ContainsKey(id)) {
@@ -194,14 +194,14 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
         if (!snm.IsIdKnown(id)) {
             return false;
         }
-        var objectHyperInfo = GetObjectByID(id);
-        if (objectHyperInfo == null) {
+        var objectInfo = GetObjectByID(id);
+        if (objectInfo == null) {
             return false;
         }
 
         // Throws if id has no entry in _manyDownloadProgress, so callers outside LoadObjects must
         // create one first.
-        return await snm.GetMeshAndMaterial(objectHyperInfo, _manyDownloadProgress[id]);
+        return await snm.GetMeshAndMaterial(objectInfo, _manyDownloadProgress[id]);
     }
 
     internal bool IsLoadingInProgress(string id) {
@@ -231,7 +231,7 @@ public class ExternalResourceProvider : norsavio.Singleton<ExternalResourceProvi
 
         await waitWhileObjectLoading(id);
         if (! await _sceneMeltazaManager.ParseScene(objectInfo)) {
-            return new Tuple<bool, MeshedObjectInfo>(false, null); ;
+            return new Tuple<bool, MeshedObjectInfo>(false, null);
         }
 
         return new Tuple<bool, MeshedObjectInfo>(true, objectInfo);
