@@ -119,7 +119,7 @@ public class ObjectInfoDialog : SkinWindowWithButtons
         // Waits one frame so that the new rows have been laid out and content heights are current.
         yield return null;
         RectTransform meshList = _meshDetailsScrollRect.content.GetComponent<RectTransform>();
-        RectTransform boardList = _textureDetailsScrollRect.content.GetComponent<RectTransform>();
+        RectTransform textureList = _textureDetailsScrollRect.content.GetComponent<RectTransform>();
         ScrollRectHeightFit meshFit = _meshDetailsScrollRect.GetComponent<ScrollRectHeightFit>();
         ScrollRectHeightFit textureFit = _textureDetailsScrollRect.GetComponent<ScrollRectHeightFit>();
         float meshContentHeight = meshList.rect.height;
@@ -127,7 +127,7 @@ public class ObjectInfoDialog : SkinWindowWithButtons
         {
             meshContentHeight = meshFit.MinHeight;
         }
-        float textureContentHeight = boardList.rect.height;
+        float textureContentHeight = textureList.rect.height;
         if (textureContentHeight < textureFit.MinHeight)
         {
             textureContentHeight = textureFit.MinHeight;
@@ -143,9 +143,9 @@ public class ObjectInfoDialog : SkinWindowWithButtons
             int availableSpace = _maxDetailTotalHeight - minHeight;
             float overSpace = totalHeight - minHeight;
             float meshScale = (meshContentHeight - meshFit.MinHeight) / overSpace;
-            float boardScale = (textureContentHeight - textureFit.MinHeight) / overSpace;
+            float textureScale = (textureContentHeight - textureFit.MinHeight) / overSpace;
             meshFit.MaxHeight = (int)(meshScale * availableSpace + meshFit.MinHeight);
-            textureFit.MaxHeight = (int)(boardScale * availableSpace + textureFit.MinHeight);
+            textureFit.MaxHeight = (int)(textureScale * availableSpace + textureFit.MinHeight);
         }
         _heightUpdated = true;
     }
