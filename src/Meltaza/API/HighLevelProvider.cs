@@ -250,14 +250,14 @@ namespace Meltaza.API
 
 
             // Produces 64 lowercase hex characters for SHA-256, e.g. byte 0x0A becomes "0a".
-            StringBuilder Sb = new StringBuilder(512);
+            StringBuilder sb = new StringBuilder(512);
 
             foreach (byte b in hash)
             {
-                Sb.Append(b.ToString("x2"));
+                sb.Append(b.ToString("x2"));
             }
 
-            return Sb.ToString();
+            return sb.ToString();
         }
 
         /// <summary>
@@ -489,8 +489,8 @@ namespace Meltaza.API
 
 		public async Task<LabeledResponse<string>> Confirm2FA(string account, string confirmCode)
 		{
-			var invitation = new LowLevelTokenAPIProvider.Confirm2FACode(account, confirmCode);
-			var response = await _lltMeltazaProvider.Confirm2FA(invitation);
+			var confirmation = new LowLevelTokenAPIProvider.Confirm2FACode(account, confirmCode);
+			var response = await _lltMeltazaProvider.Confirm2FA(confirmation);
 			return getStatus(response);
 		}
 
