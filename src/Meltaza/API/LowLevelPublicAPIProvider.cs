@@ -57,7 +57,7 @@ namespace Meltaza.API
 		/// </summary>
 		protected override Request createRequest(string url, Method httpMethod = Method.GET)
 		{
-			return new Request(url, httpMethod, (Client)null);
+			return new Request(url, httpMethod, null);
 		}
 	}
 }
