@@ -246,9 +246,7 @@ namespace Meltaza
         {
             if (_meltazaManager != null)
             {
-                var downloader = new DownloadScene(_meltazaManager);
-
-                return downloader;
+                return new DownloadScene(_meltazaManager);
             }
 
             return null;
