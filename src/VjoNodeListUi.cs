@@ -89,7 +89,7 @@ public class VjoNodeListUi : MonoBehaviour
         {
             if (_paramName == null)
             {
-                string id = VJOEngineHelper.GetVJ0NodeIdentifierAsString(NodeIdentifier);
+                string id = VJOEngineHelper.GetVJONodeIdentifierAsString(NodeIdentifier);
                 _paramName = VJONodeFxc.GetParamNameFromNodeIdentifier(id);
             }
             return _paramName;

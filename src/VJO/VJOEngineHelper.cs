@@ -52,7 +52,7 @@ namespace VJO
             _3D_FX2
         }
 
-        public static string GetVJ0NodeIdentifierAsString(VJONodeIdentifiers id)
+        public static string GetVJONodeIdentifierAsString(VJONodeIdentifiers id)
         {
             return _nodeIdentifiers[(int) id];
         }
@@ -73,7 +73,7 @@ namespace VJO
 
         public static VJONode GetNodeByIdentifier(VJONodeIdentifiers id)
         {
-            return GetNodeByIdentifier(GetVJ0NodeIdentifierAsString(id));
+            return GetNodeByIdentifier(GetVJONodeIdentifierAsString(id));
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace VJO
         /// </summary>
         public static VJONode GetRootNode(VJONodeIdentifiers id)
         {
-            string identifier = GetVJ0NodeIdentifierAsString(id);
+            string identifier = GetVJONodeIdentifierAsString(id);
             return VJOEngine.Instance.GetRootNode(identifier.Substring(0, identifier.IndexOf("/")));
         }
     }
