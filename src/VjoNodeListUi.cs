@@ -50,7 +50,7 @@ public class VjoNodeListUi : MonoBehaviour
     {
         // Highlights the element at the int index carried by the param; an index outside the list
         // leaves none highlighted.
-        var val = ((VJONodeParamInt)(object)param).Value;
+        var val = ((VJONodeParamInt)param).Value;
 
         int n = 0;
         foreach (var e in _nodes)
@@ -104,7 +104,7 @@ public class VjoNodeListUi : MonoBehaviour
 
     int getSelectedIndex()
     {
-        return ((VJONodeParamInt)(object)Fxc.GetParam(ParamName)).Value;
+        return ((VJONodeParamInt)Fxc.GetParam(ParamName)).Value;
     }
 
 

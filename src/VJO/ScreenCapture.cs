@@ -77,7 +77,7 @@ namespace VJO
                     _vjo.RecordingVideo = false;
                     // The frame rate is taken from the real capture rate. For example, 300 frames
                     // over 10 s gives 30 fps, so the playback speed matches wall time.
-                    float fps = (float)_videoNumFrames / (Time.time - _videoStartTime);
+                    float fps = _videoNumFrames / (Time.time - _videoStartTime);
                     StartCoroutine(createVideo(_videoFilePath, fps));
                 }
             }
