@@ -17,8 +17,8 @@ namespace VJO {
 
     public VJONodeABMixer(string identifier) : base(identifier) {
       _mat = VJOHelper.CreateMaterialWithShader("VJO/CRTMixAB");
-      _textureA = VJOHelper.CreateCustomRenderTexture(1280, 720);
-      _textureB = VJOHelper.CreateCustomRenderTexture(1280, 720);
+      _textureA = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY);
+      _textureB = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY);
       Level = new VJONodeParamFloat("_Level", 0);
       addParam(Level);
     }

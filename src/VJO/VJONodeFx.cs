@@ -21,7 +21,7 @@ namespace VJO {
       addParam(Level);
       _mat = VJOHelper.CreateMaterialWithShader(shaderName);
       // ARGBFloat keeps values beyond 0..1 from the previous stage.
-      _inputRenderTexture = VJOHelper.CreateCustomRenderTexture(1280, 720,
+      _inputRenderTexture = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY,
                                                                 RenderTextureFormat
                                                                   .ARGBFloat);
       _mat.SetTexture("_Tex0", _inputRenderTexture);

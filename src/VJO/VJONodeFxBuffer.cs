@@ -17,7 +17,7 @@ namespace VJO {
     public VJONodeFxBuffer(string shaderName, string bufferName) {
       BufferName = bufferName;
       _mat = VJOHelper.CreateMaterialWithShader(shaderName);
-      OutputTexture = VJOHelper.CreateCustomRenderTexture(1280, 720,
+      OutputTexture = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY,
                                                           RenderTextureFormat
                                                             .ARGB32);
       OutputTexture.material = _mat;

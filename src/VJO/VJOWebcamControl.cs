@@ -198,7 +198,7 @@ namespace VJO {
       if (CorruptInputCamera) {
         // The render texture and material are created lazily on first use and then reused.
         if (_corruptedTexture == null) {
-          _corruptedTexture = VJOHelper.CreateCustomRenderTexture(1280, 720);
+          _corruptedTexture = VJOHelper.CreateCustomRenderTexture(VJOHelper.RESX, VJOHelper.RESY);
           _matCorruptedCamera =
             VJOHelper.CreateMaterialWithShader("VJO/CRTBadSignal");
           _corruptedTexture.material = _matCorruptedCamera;
