@@ -15,9 +15,9 @@ public class VJOInitialiser : MonoBehaviour
     void Start()
     {
         _k = norsavio.Singleton<norsavio.KeyboardManager>.Instance;
-        VJOEngine _vjoE = norsavio.Singleton<VJOEngine>.Instance;
-        _vjoNodeBg = _vjoE.GetRootNode(VJOEngineHelper.RootNodeNameBg);
-        _vjoNode3d = _vjoE.GetRootNode(VJOEngineHelper.RootNodeName3d);
+        VJOEngine vjo = norsavio.Singleton<VJOEngine>.Instance;
+        _vjoNodeBg = vjo.GetRootNode(VJOEngineHelper.RootNodeNameBg);
+        _vjoNode3d = vjo.GetRootNode(VJOEngineHelper.RootNodeName3d);
         // Applies the default parameters once both nodes are looked up, so the nodes start in a
         // known state.
         resetVJO();
@@ -36,49 +36,49 @@ public class VJOInitialiser : MonoBehaviour
 
         // Holding either Shift sends the following keys to the 3D node; otherwise they go to the
         // background node.
-        VJONode _vjoNode = (_k.IsKeyHold(KeyCode.LeftShift) || _k.IsKeyHold(KeyCode.RightShift)) ? _vjoNode3d : _vjoNodeBg;
+        VJONode vjoNode = (_k.IsKeyHold(KeyCode.LeftShift) || _k.IsKeyHold(KeyCode.RightShift)) ? _vjoNode3d : _vjoNodeBg;
         // F1 to F8 select sources "0" to "7" on the chosen node.
         if (_k.IsKeyDown(KeyCode.F1))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "0");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "0");
         if (_k.IsKeyDown(KeyCode.F2))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "1");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "1");
         if (_k.IsKeyDown(KeyCode.F3))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "2");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "2");
         if (_k.IsKeyDown(KeyCode.F4))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "3");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "3");
         if (_k.IsKeyDown(KeyCode.F5))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "4");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "4");
         if (_k.IsKeyDown(KeyCode.F6))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "5");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "5");
         if (_k.IsKeyDown(KeyCode.F7))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "6");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "6");
         if (_k.IsKeyDown(KeyCode.F8))
-            _vjoNode.SetParam(VJONodeFxc.ParamNameSource, "7");
+            vjoNode.SetParam(VJONodeFxc.ParamNameSource, "7");
         // Holding either Alt routes the number keys to the second effect slot instead of the
         // first.
         string paramToChange = (_k.IsKeyHold(KeyCode.LeftAlt) || _k.IsKeyHold(KeyCode.RightAlt)) ? VJONodeFxc.ParamNameFx2 : VJONodeFxc.ParamNameFx1;
         // Keys 1 to 9 give effects "0" to "8"; key 0 gives "9", so it sits after 9 rather than
         // before 1.
         if (_k.IsKeyDown(KeyCode.Alpha1))
-            _vjoNode.SetParam(paramToChange, "0");
+            vjoNode.SetParam(paramToChange, "0");
         if (_k.IsKeyDown(KeyCode.Alpha2))
-            _vjoNode.SetParam(paramToChange, "1");
+            vjoNode.SetParam(paramToChange, "1");
         if (_k.IsKeyDown(KeyCode.Alpha3))
-            _vjoNode.SetParam(paramToChange, "2");
+            vjoNode.SetParam(paramToChange, "2");
         if (_k.IsKeyDown(KeyCode.Alpha4))
-            _vjoNode.SetParam(paramToChange, "3");
+            vjoNode.SetParam(paramToChange, "3");
         if (_k.IsKeyDown(KeyCode.Alpha5))
-            _vjoNode.SetParam(paramToChange, "4");
+            vjoNode.SetParam(paramToChange, "4");
         if (_k.IsKeyDown(KeyCode.Alpha6))
-            _vjoNode.SetParam(paramToChange, "5");
+            vjoNode.SetParam(paramToChange, "5");
         if (_k.IsKeyDown(KeyCode.Alpha7))
-            _vjoNode.SetParam(paramToChange, "6");
+            vjoNode.SetParam(paramToChange, "6");
         if (_k.IsKeyDown(KeyCode.Alpha8))
-            _vjoNode.SetParam(paramToChange, "7");
+            vjoNode.SetParam(paramToChange, "7");
         if (_k.IsKeyDown(KeyCode.Alpha9))
-            _vjoNode.SetParam(paramToChange, "8");
+            vjoNode.SetParam(paramToChange, "8");
         if (_k.IsKeyDown(KeyCode.Alpha0))
-            _vjoNode.SetParam(paramToChange, "9");
+            vjoNode.SetParam(paramToChange, "9");
         // Escape resets both nodes, whatever modifiers are held.
         if (_k.IsKeyDown(KeyCode.Escape))
             resetVJO();

@@ -53,7 +53,7 @@ namespace VJO
         }
         internal static CustomRenderTexture CreateCustomRenderTexture(int resX = __RESX, int resY = __RESY, RenderTextureFormat format = RenderTextureFormat.ARGB32)
         {
-            var crt1 = new CustomRenderTexture(resX, resY, format, RenderTextureReadWrite.Linear)
+            var crt = new CustomRenderTexture(resX, resY, format, RenderTextureReadWrite.Linear)
             {
                 initializationMode = CustomRenderTextureUpdateMode.OnLoad,
                 initializationSource = CustomRenderTextureInitializationSource.Material,
@@ -66,10 +66,10 @@ namespace VJO
                 useDynamicScale = false
             };
 
-            crt1.wrapMode = TextureWrapMode.Mirror;
-            crt1.Create();
+            crt.wrapMode = TextureWrapMode.Mirror;
+            crt.Create();
 
-            return crt1;
+            return crt;
         }
         #region  TOP-DOWN COMMON ACCESSORS FOR VJO System !
         internal static Texture TransparentTexture

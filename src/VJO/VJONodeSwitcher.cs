@@ -64,12 +64,12 @@ namespace VJO {
         // Index 0 cannot be requested instantly, because -0 equals 0.
         var instant = _paramIndex.Value < 0;
         var index = instant ? -_paramIndex.Value : _paramIndex.Value;
-        var r = onSetSelectedIndex(index, instant);
+        var accepted = onSetSelectedIndex(index, instant);
 
         // The request counts as handled, and listeners hear of it, only when the subclass accepted
         // it; a declined one (during a fade) is asked again each frame, so the newest applies when
         // the fade ends.
-        if (r) {
+        if (accepted) {
           _prevValueIndex = _paramIndex.Value;
           updateIndexIdentifierParam();
           InvokeParamValueChanged(_paramIndex);

@@ -12,7 +12,7 @@ namespace VJO
     {
         public const string IDENTIFIER = "video";
 
-        private int _videocontrollerIndex = 0;
+        private int _videoControllerIndex = 0;
         private VJOVideoControl _videoController = null;
 
         private readonly List<VJOVideoControl> _videoControllers = new List<VJOVideoControl>();
@@ -28,7 +28,7 @@ namespace VJO
             // With no video files, _videoController stays null and the overrides below do nothing.
             if (_videoControllers.Count > 0)
             {
-                _videoController = _videoControllers[_videocontrollerIndex];
+                _videoController = _videoControllers[_videoControllerIndex];
             }
         }
 

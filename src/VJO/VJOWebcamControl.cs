@@ -21,19 +21,19 @@ namespace VJO {
       internal int index;
       internal string niceName;
 
-      internal WebCamDevice(string nam, int idx) {
-        name = nam;
+      internal WebCamDevice(string deviceName, int idx) {
+        name = deviceName;
         index = idx;
 
         // The display name is cut before the first "(", so "Cam (1234)" shows as "Cam " with the
         // trailing space kept; a name without "(" is used whole.
-        var index0 = name.IndexOf("(");
-        if (index0 == -1) {
+        var parenIndex = name.IndexOf("(");
+        if (parenIndex == -1) {
           niceName = name;
           return;
         }
 
-        niceName = name.Substring(0, index0);
+        niceName = name.Substring(0, parenIndex);
       }
     }
 
