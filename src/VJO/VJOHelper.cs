@@ -30,8 +30,7 @@ namespace VJO
                 return null;
                 // eg shader not ready yet...
             }
-            Material m = new Material(s);
-            return m;
+            return new Material(s);
         }
         public static RenderTexture CreateRenderTexture_SingleChannel_8Bit(int width, int height, bool enableRandomWrite)
         {
