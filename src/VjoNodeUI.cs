@@ -29,9 +29,9 @@ public class VjoNodeUi : MonoBehaviour
     /// </summary>
     string getSelectedName()
     {
-        string selectedIndex = _vjoNode.GetParam(VJONodeSwitcher.ParamNameIndexIdentifier).GetValueAsString();
+        string selectedIdentifier = _vjoNode.GetParam(VJONodeSwitcher.ParamNameIndexIdentifier).GetValueAsString();
 
-        return _vjoNode.GetNodeByIdentifier(selectedIndex).Name;
+        return _vjoNode.GetNodeByIdentifier(selectedIdentifier).Name;
     }
 
 
