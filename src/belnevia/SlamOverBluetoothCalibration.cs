@@ -147,8 +147,7 @@ namespace belnevia
             var text = "";
             switch (_calibrationStep)
             {
-                // Case 0 is the TopLeftCorner step, the value startCalibration sets.
-                case 0:
+                case CalibrationStep.TopLeftCorner:
                     text = "Step 1: Move your device to the top left corner.";
                     break;
                 case CalibrationStep.BottomRightCorner:
@@ -166,7 +165,7 @@ namespace belnevia
         {
             switch (_calibrationStep)
             {
-                case 0:
+                case CalibrationStep.TopLeftCorner:
                     // Each corner step stores position and rotation; the near-camera step stores
                     // only the position.
                     _calibrationPositions[0] = _camPositionAvg;
