@@ -305,11 +305,10 @@ namespace belnevia
             var SrotInv = Quaternion.FromToRotation(z_, Vector3.forward);
             var y0_t = SrotInv * y0;
             var y0_t_semi = y0_t * -2f;
-            // The names are crossed: cosYaw holds the sine and sinYaw the cosine of
-            // atan(1/aspect); e.g. aspect 16/9 gives yaw about 29.4 degrees.
-            float yawAngle = Mathf.Atan(1 / _aspectRatio), cosYaw = Mathf.Sin(yawAngle), sinYaw = Mathf.Cos(yawAngle);
-            var x0_t = y0_t_semi.x * sinYaw + y0_t_semi.y * cosYaw;
-            var y0_t_ = y0_t_semi.x * cosYaw + y0_t_semi.y * sinYaw;
+            // The yaw is atan(1/aspect); e.g. aspect 16/9 gives yaw about 29.4 degrees.
+            float yawAngle = Mathf.Atan(1 / _aspectRatio), sinYaw = Mathf.Sin(yawAngle), cosYaw = Mathf.Cos(yawAngle);
+            var x0_t = y0_t_semi.x * cosYaw + y0_t_semi.y * sinYaw;
+            var y0_t_ = y0_t_semi.x * sinYaw + y0_t_semi.y * cosYaw;
             var plus0 = new Vector3(x0_t, y0_t_) + y0_t;
             var minus0 = (plus0 - y0_t) * 0.5f;
             var x0 = (Quaternion.Inverse(SrotInv) * minus0).normalized;
