@@ -97,12 +97,11 @@ namespace belnevia
 
         private void OnEnable()
         {
-            var gameManager = _g;
-            if (gameManager == null)
+            if (_g == null)
             {
                 return;
             }
-            if (gameManager.BleConnected)
+            if (_g.BleConnected)
             {
                 doStartCalibration = true;
             }
@@ -210,32 +209,31 @@ namespace belnevia
             {
                 return;
             }
-            var gameManager = _g;
-            if (gameManager == null)
+            if (_g == null)
             {
                 return;
             }
             // Measuring stops when Bluetooth drops, and this frame's sample is not taken.
-            if (!gameManager.BleConnected)
+            if (!_g.BleConnected)
             {
                 stopMeasuringCamPoseAvg();
-                gameManager.BluetoothCalibration = false;
+                _g.BluetoothCalibration = false;
                 return;
             }
             // _camRotations is a ring buffer: slot = counter mod length, so after 30 samples it
             // holds the latest 30.
-            _camRotations[_camPoseAvgCounter % _camPoseAvgLength] = gameManager.SlamValues.GetWorldRotation();
+            _camRotations[_camPoseAvgCounter % _camPoseAvgLength] = _g.SlamValues.GetWorldRotation();
             _camPoseAvgCounter++;
             // Before 30 samples positions are summed and divided once at 30; afterwards an
             // exponential running mean with weight 1/31 is used, e.g. avg 0, new 0.31 gives 0.01.
             if (_camPoseAvgCounter > _camPoseAvgLength)
             {
-                _camPositionAvg += (gameManager.SlamValues.GetWorldPosition() - _camPositionAvg) / (_camPoseAvgLength + 1);
+                _camPositionAvg += (_g.SlamValues.GetWorldPosition() - _camPositionAvg) / (_camPoseAvgLength + 1);
                 checkCamPoseIsStill();
             }
             else
             {
-                _camPositionAvg += gameManager.SlamValues.GetWorldPosition();
+                _camPositionAvg += _g.SlamValues.GetWorldPosition();
                 if (_camPoseAvgCounter == _camPoseAvgLength)
                 {
                     _camPositionAvg /= _camPoseAvgCounter;
@@ -246,14 +244,13 @@ namespace belnevia
 
         private void checkCamPoseIsStill()
         {
-            var gameManager = _g;
-            if (gameManager == null)
+            if (_g == null)
             {
                 return;
             }
             // Still means within 1 cm of the running average (assuming metre units) for more than
             // one second of level time; any larger move restarts the one-second window.
-            if ((gameManager.SlamValues.GetWorldPosition() - _camPositionAvg).magnitude < 0.01f)
+            if ((_g.SlamValues.GetWorldPosition() - _camPositionAvg).magnitude < 0.01f)
             {
                 if (_camPoseStillSince < 0)
                 {
@@ -292,7 +289,6 @@ namespace belnevia
             // Center of init image = (corner1 + corner2) / 2
             // Center of image = (0, 0, 0)
             var imgCenter = 0.5f * (_calibrationPositions[0] + _calibrationPositions[1]);
-            var imgCenter_ = imgCenter;
             // z_ points from the image centre toward the near-camera position, used as the view
             // axis.
             var z_ = (_calibrationPositions[2] - imgCenter).normalized;
@@ -317,9 +313,9 @@ namespace belnevia
             _calibrationPosition = Matrix4x4.identity;
             // Rows 0-2 form a world-to-calibration transform: axes x0, z0, -z_ with translation
             // moving the image centre to the origin.
-            _calibrationPosition.SetRow(0, new Vector4(x0.x, x0.y, x0.z, -Vector3.Dot(imgCenter_, x0)));
-            _calibrationPosition.SetRow(1, new Vector4(z0.x, z0.y, z0.z, -Vector3.Dot(imgCenter_, z0)));
-            _calibrationPosition.SetRow(2, new Vector4(-z_.x, -z_.y, -z_.z, -Vector3.Dot(imgCenter_, -z_)));
+            _calibrationPosition.SetRow(0, new Vector4(x0.x, x0.y, x0.z, -Vector3.Dot(imgCenter, x0)));
+            _calibrationPosition.SetRow(1, new Vector4(z0.x, z0.y, z0.z, -Vector3.Dot(imgCenter, z0)));
+            _calibrationPosition.SetRow(2, new Vector4(-z_.x, -z_.y, -z_.z, -Vector3.Dot(imgCenter, -z_)));
             var fovLeftY0 = (plus0 + y0_t).magnitude;
             var camDistanceY = (imgCenter - _calibrationPositions[2]).magnitude;
             // Vertical FOV is twice atan of half the image extent over the camera distance; extent
@@ -357,7 +353,7 @@ namespace belnevia
             }
 
             // Average the values
-            float addDet = 1f / (float)addAmount;
+            float addDet = 1f / addAmount;
             cumulative.w += newRotation.w;
             w = cumulative.w * addDet;
             cumulative.x += newRotation.x;
