@@ -85,10 +85,10 @@ namespace belnevia
         /// </summary>
         public static BeldevikVersion GetFromFile()
         {
-            string json = Path.Combine(Application.persistentDataPath, VERSION_FILE);
-            if (!File.Exists(json))
+            string json_path = Path.Combine(Application.persistentDataPath, VERSION_FILE);
+            if (!File.Exists(json_path))
                 return null;
-            return JsonUtility.FromJson<BeldevikVersion>(File.ReadAllText(json));
+            return JsonUtility.FromJson<BeldevikVersion>(File.ReadAllText(json_path));
         }
     }
 }

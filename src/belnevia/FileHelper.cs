@@ -54,10 +54,10 @@ namespace belnevia
         /// </summary>
         public static bool IsLocalFileCorrect(string filePath, string hash, byte[] rawData)
         {
-            string checkfileName = Path.ChangeExtension(filePath, "hash");
-            if (!File.Exists(checkfileName))
+            string checkFileName = Path.ChangeExtension(filePath, "hash");
+            if (!File.Exists(checkFileName))
                 return false;
-            using (StreamReader reader = new StreamReader(checkfileName))
+            using (StreamReader reader = new StreamReader(checkFileName))
             {
                 string checkHash = reader.ReadLine();
                 if (string.IsNullOrEmpty(hash) || checkHash == hash)
@@ -67,8 +67,8 @@ namespace belnevia
                         int arrayLength = rawData.Length;
                         if (length == arrayLength && long.TryParse(reader.ReadLine(), out long checkSum))
                         {
-                            long arraySum = getLastBytes(rawData);
-                            return checkSum == arraySum;
+                            long lastBytes = getLastBytes(rawData);
+                            return checkSum == lastBytes;
                         }
                     }
                 }
@@ -79,28 +79,25 @@ namespace belnevia
 
         public static void CreateCheckFile(string filePath, string hash, byte[] rawData)
         {
-            string checkfileName = Path.ChangeExtension(filePath, "hash");
-            using (StreamWriter writer = new StreamWriter(checkfileName))
+            string checkFileName = Path.ChangeExtension(filePath, "hash");
+            using (StreamWriter writer = new StreamWriter(checkFileName))
             {
                 int arrayLength = rawData.Length;
                 writer.WriteLine(hash);
                 writer.WriteLine(arrayLength);
-                long arraySum;
-                arraySum = getLastBytes(rawData);
-                writer.WriteLine(arraySum);
+                long lastBytes = getLastBytes(rawData);
+                writer.WriteLine(lastBytes);
             }
         }
 
         private static long getLastBytes(byte[] srcArray)
         {
             const int size = 8;
-            long lastLong;
             byte[] dstLong = new byte[size];
             // Copies 8 bytes ending one byte before the last, e.g. length 100 reads indices
             // 91..98. Arrays shorter than 9 bytes throw.
             Array.Copy(srcArray, srcArray.Length - size - 1, dstLong, 0, size);
-            lastLong = BitConverter.ToInt64(dstLong, 0);
-            return lastLong;
+            return BitConverter.ToInt64(dstLong, 0);
         }
 
         internal static string ComputeSHA256(string filePath)
