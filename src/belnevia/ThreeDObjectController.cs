@@ -13,10 +13,6 @@ namespace belnevia
         [Range(0.1f, 0.9f)]
         public float maximalGPUMemoryUsage = 0.3f;
 
-        /// <summary>
-        /// Not read or written by the shown code.
-        /// </summary>
-        private int _swapIndex;
         private bool startTransition;
         private MeshVisualizer _emptyMesh;
         private MeshVisualizer _currentMesh;
