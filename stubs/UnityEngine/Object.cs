@@ -105,8 +105,6 @@ namespace UnityEngine
         internal bool IsAsset;
 
         public Transform transform { get; private set; }
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public GameObject gameObject => this;
 
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -234,7 +232,7 @@ namespace UnityEngine
 
         internal GameObject CloneTree(Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(name, true, transform is RectTransform) { tag = tag, layer = layer, _activeSelf = _activeSelf };
+            var copy = new GameObject(name, true, transform is RectTransform) { _activeSelf = _activeSelf };
             map[this] = copy;
             copy.transform.CopyFrom(transform);
             map[transform] = copy.transform;
