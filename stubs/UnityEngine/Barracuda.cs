@@ -43,13 +43,12 @@ namespace Unity.Barracuda
 
     public class Tensor : IDisposable
     {
-        public readonly int batch, height, width, channels;
+        public readonly int batch, height, width;
         public Tensor(int n, int h, int w, int c, ComputeBuffer buffer)
         {
             batch = n;
             height = h;
             width = w;
-            channels = c;
         }
         public void ToRenderTexture(RenderTexture target) { }
         public void Dispose() { }

@@ -295,14 +295,12 @@ namespace UnityEngine
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
-            this.deviceName = deviceName;
             _requestedWidth = requestedWidth;
             _requestedHeight = requestedHeight;
             _width = 16;
             _height = 16;
         }
 
-        public string deviceName { get; }
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -382,18 +380,14 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "";
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             CopyPropertiesFromMaterial(source);
         }
-
-        public Shader shader { get; set; }
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
@@ -462,12 +456,7 @@ namespace UnityEngine
     {
         public ComputeBuffer(int count, int stride)
         {
-            this.count = count;
-            this.stride = stride;
         }
-
-        public int count { get; }
-        public int stride { get; }
 
         public void Release()
         {
