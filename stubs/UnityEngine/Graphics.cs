@@ -216,7 +216,6 @@ namespace UnityEngine
             _width = width;
             _height = height;
             this.depth = depth;
-            this.format = format;
         }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, int mipCount)
@@ -226,7 +225,6 @@ namespace UnityEngine
 
         public static RenderTexture active { get; set; }
 
-        public RenderTextureFormat format { get; }
         public int depth { get; set; }
         public bool enableRandomWrite { get; set; }
         public bool useDynamicScale { get; set; }
