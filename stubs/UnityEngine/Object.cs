@@ -238,11 +238,11 @@ namespace UnityEngine
             map[transform] = copy.transform;
             foreach (var c in Components.Where(c => !(c is Transform)))
             {
-                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
-                cc.Attach(copy);
-                if (c is Behaviour b) ((Behaviour)cc).SetEnabledSilently(b.enabled);
-                copy.Components.Add(cc);
-                map[c] = cc;
+                var componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+                componentCopy.Attach(copy);
+                if (c is Behaviour b) ((Behaviour)componentCopy).SetEnabledSilently(b.enabled);
+                copy.Components.Add(componentCopy);
+                map[c] = componentCopy;
             }
             foreach (var child in transform.Children)
                 child.gameObject.CloneTree(map).transform.SetParent(copy.transform, false);
