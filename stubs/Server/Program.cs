@@ -135,7 +135,7 @@ namespace Server
 
         static IResult Unauthorized() => Envelope(null, "Not signed in", 401);
 
-        static async System.Threading.Tasks.Task<JsonObject> Body(HttpRequest request) => (await JsonNode.ParseAsync(request.Body)).AsObject();
+        static async Task<JsonObject> Body(HttpRequest request) => (await JsonNode.ParseAsync(request.Body)).AsObject();
     }
 
     /// <summary>
