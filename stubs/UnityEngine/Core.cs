@@ -180,8 +180,8 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                var y = top.Current;
-                switch (y)
+                var yielded = top.Current;
+                switch (yielded)
                 {
                     case null:
                     case WaitForEndOfFrame _:
@@ -195,7 +195,7 @@ namespace UnityEngine
                         co.Stack.Push(e);
                         break;
                     default:
-                        co.Waiting = y;
+                        co.Waiting = yielded;
                         if (!Ready(co)) return;
                         break;
                 }
