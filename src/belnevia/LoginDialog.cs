@@ -236,8 +236,6 @@ namespace belnevia
                 return false;
             }
             
-            // Unanchored match with an unescaped dot: the pattern only needs to occur somewhere in
-            // the text, e.g. "a@b-c" passes because "." matches any character.
             if (!Regex.IsMatch(_loginInput.text, @"^[\S]+@[\w-]+(\.[\w-]+)+$"
                 , RegexOptions.IgnoreCase))
             {
